@@ -425,7 +425,7 @@ public class Calendar : MonoBehaviour
         // On remplit le tableau
         for( int i = 0 ; i < l ; i++)
         {
-            levels[i] = i;
+            levels[i] = i + 1;
         }
 
         // On récupère le jour de la date
@@ -434,7 +434,7 @@ public class Calendar : MonoBehaviour
         // On récupère l'année de la date
         int year = pDate.Year;
 
-        // In 2017 the array stays unshuffled, so the result is simply day of year minus one.
+        // In 2017 the array stays unshuffled, so the result is simply the day of year (1-based).
         if(year != 2017)
         {
             // The seed is the year, so every launch on the same runtime gets the same level order

@@ -11,7 +11,8 @@ public enum GameSize {
 	Size06x06,
 	Size07x07,
 	Size08x08,
-	Size09x09
+	Size09x09,
+	Size10x10
 }
 
 public enum Modes {

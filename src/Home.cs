@@ -102,7 +102,7 @@ public class Home : MonoBehaviour {
 		Game.Instance.goodJob.SetActive(false);
 		Game.Instance.gameOver.SetActive(false);
 		
-        int calendarToday = Calendar.today;
+        System.DateTime calendarToday = Calendar.today;
 		if (Prefs.Instance.pref_lastDayPlayed.val != calendarToday)
 		{
 			icnNew_dailyChallenge.SetActive(true);
