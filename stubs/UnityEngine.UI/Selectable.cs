@@ -7,19 +7,14 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
+	public class Selectable : UIBehaviour
 	{
 		[SerializeField] bool m_Interactable = true;
-		bool isPointerDown;
 
 		public bool interactable
 		{
 			get { return m_Interactable; }
-			set
-			{
-				m_Interactable = value;
-				if (!value) isPointerDown = false;
-			}
+			set { m_Interactable = value; }
 		}
 
 		/// <summary>False when the control or an enabled CanvasGroup on it or above it is not interactable.</summary>
@@ -34,16 +29,6 @@ namespace UnityEngine.UI
 				}
 			}
 			return true;
-		}
-
-		public virtual void OnPointerDown(PointerEventData eventData)
-		{
-			isPointerDown = true;
-		}
-
-		public virtual void OnPointerUp(PointerEventData eventData)
-		{
-			isPointerDown = false;
 		}
 	}
 

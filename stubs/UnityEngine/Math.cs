@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine's maths types (Vector2, Vector3, Quaternion, Color, Rect, Mathf,
 // Random), written for this project. Rotations follow the engine's conventions (Euler order Z, X,
 // then Y, degrees); vector and colour equality is approximate, as in the engine.
-// Every file sees System (implicit usings) beside UnityEngine: Random means the engine's, as in the engine's projects.
-global using Random = UnityEngine.Random;
 using System;
 
 namespace UnityEngine

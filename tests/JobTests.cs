@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>One test a job of the game, through the example's scenes, frames and touches.</summary>
+public class JobTests
+{
+	static string[] Tokens(string list, int level) => File.ReadAllLines(Path.Combine(Scenes.DataPath, list + ".txt"))[level - 1].Split(':')[3].Split('_');
+
+	static string Text(string name) => Host.Objects.First(g => g.name == name).GetComponent<Text>().text;
+
+	/// <summary>Taps slots from..to-1 of the level into their solved turn: (solved - level) mod 4 taps each.</summary>
+	static void Solve(World w, int level, int from = 0, int to = 99)
+	{
+		string[] start = Tokens("levels", level), end = Tokens("soluces", level);
+		for (int i = from; i < Math.Min(to, start.Length); i++)
+			for (int t = (end[i][2] - start[i][2] + 4) % 4; t > 0; t--) { w.Do($"tap slot-{i:D2}"); w.Do("wait 0.4"); }
+	}
+
+	static void Play(World w, int progress, params string[] prefs)
+	{
+		PlayerPrefs.SetInt("levelsProgress", progress);
+		foreach (string p in prefs) PlayerPrefs.SetInt(p, 1);
+		w.Load(2, null, 2f);
+		w.Do("tap ClickPlay");
+		w.Do("wait 1");
+	}
+
+	[Fact]
+	public void SplashFadesInCountsLaunchesAndLoadsHomeOrTheIntro()
+	{
+		using World w = new World();
+		List<int> loaded = new List<int>();
+		Action<int> record = loaded.Add;
+		Host.SceneBuilt += record;
+		try
+		{
+			w.Load(0, null, 0.75f);
+			Assert.InRange(Shell.Find("Logo").GetComponent<Image>().color.a, 0.4f, 0.6f);
+			w.Do("wait 1");
+			Assert.Equal(1, PlayerPrefs.GetInt("MMUSIA_PreHomeCount"));
+			Assert.True(World.Shown("Home"));
+			w.Do("wait 2");
+			Assert.Null(World.Find<MagmaLoading>());
+			Assert.Equal(new[] { 0, 2 }, loaded);
+
+			PlayerPrefs.SetInt("MMUSIA_PreHomeCount", 3);
+			w.Relaunch();
+			loaded.Clear();
+			w.Load(0, null, 4f);
+			Assert.Equal(new[] { 0, 1, 2 }, loaded);
+			Assert.True(World.Shown("Home"));
+			Assert.Equal(4, PlayerPrefs.GetInt("MMUSIA_PreHomeCount"));
+		}
+		finally { Host.SceneBuilt -= record; }
+	}
+
+	[Fact]
+	public void HomeCountsTheLaunchAndGoesToPlaySettingsQuitAndBack()
+	{
+		using World w = new World();
+		PlayerPrefs.SetInt("levelsProgress", 6);
+		w.Load(2, null, 2f);
+		Assert.True(PlayerPrefs.HasKey("installDate"));
+		Assert.Equal(1, PlayerPrefs.GetInt("nbLaunch"));
+		w.Do("tap GoSettings");
+		w.Do("wait 1");
+		Assert.True(World.Shown("Settings"));
+		Assert.False(World.Shown("Home"));
+		w.Do("tap Settings/GoHome");
+		w.Do("wait 1");
+		w.Do("tap GoQuit");
+		w.Do("wait 1");
+		Assert.True(World.Shown("Quit"));
+		w.Do("tap Quit_BackHome");
+		w.Do("wait 1");
+		w.Do("tap ClickPlay");
+		w.Do("wait 1");
+		Assert.True(World.Shown("InGame"));
+		Assert.Equal("Level 7", Text("Level"));
+		w.Do("tap OpenPause");
+		w.Do("tap Click_Home_From_InGame:Pause");
+		w.Do("wait 1");
+		Assert.True(World.Shown("Home"));
+		Assert.False(World.Shown("InGame"));
+	}
+
+	[Fact]
+	public void Board3DSolvedShowsAllTargetsGoodJobProgressAndNext()
+	{
+		using World w = new World();
+		Play(w, 1);
+		Assert.Equal("Level 2", Text("Level"));
+		int m = Tokens("levels", 2).Count(t => t[1] == '2');
+		Assert.NotEqual(m + "/" + m, Text("Targets"));
+		Solve(w, 2);
+		Assert.Equal(m + "/" + m, Text("Targets"));
+		w.Do("wait 3");
+		Assert.True(World.Shown("GoodJob"));
+		Assert.Equal(2, PlayerPrefs.GetInt("levelsProgress"));
+		w.Do("tap BtnNext");
+		w.Do("wait 1");
+		Assert.True(World.Shown("InGame"));
+		Assert.Equal("Level 3", Text("Level"));
+	}
+	[Fact]
+	public void ColourTargetLightsOnlyWithItsMixAndLoopsShowHoles()
+	{
+		using World w = new World();
+		Play(w, 27, "tutoDone_4");
+		Solve(w, 28, 0, 11);
+		Assert.Equal("3/5", Text("Targets"));
+		Assert.Contains("tg", w.Do("screen"));
+		Solve(w, 28, 11);
+		Assert.Equal("5/5", Text("Targets"));
+		w.Do("wait 1.5");
+		Assert.Contains("Tg", w.Do("screen"));
+
+		w.Relaunch();
+		Play(w, 21, "tutoDone_3");
+		Assert.True(World.Shown("slot-01/Hole_Top"));
+		Assert.False(World.Shown("slot-01/Wall_Top"));
+		Assert.True(World.Shown("slot-00/Wall_Top"));
+		Solve(w, 22);
+		w.Do("wait 3");
+		Assert.True(World.Shown("GoodJob"));
+	}
+
+	[Fact]
+	public void TimedLevelEndsInGameOverAndExtraTimeResumesIt()
+	{
+		using World w = new World();
+		VideoReward.ready = true;
+		Play(w, 35);
+		Assert.Equal("0:51", Text("Timer"));
+		w.Do("wait 52");
+		Assert.True(World.Shown("GameOver"));
+		w.Do("tap GameOver/Click_ExtraTime");
+		w.Do("wait 0.1");
+		Assert.True(World.Shown("InGame"));
+		Assert.Equal("0:30", Text("Timer"));
+		w.Do("wait 2");
+		Assert.Equal("0:28", Text("Timer"));
+	}
+	[Fact]
+	public void HintOpensThePuzzleScreenOrAfterAVideoShowsTheSolutionOnce()
+	{
+		using World w = new World();
+		Play(w, 1);
+		w.Do("tap BtnSolution");
+		Assert.True(World.Shown("Puzzle"));
+		w.Do("tap Puzzle_ClickBack");
+		Assert.True(World.Shown("InGame"));
+		VideoReward.ready = true;
+		w.Do("tap BtnSolution");
+		w.Do("wait 5");
+		Assert.True(World.Shown("GoodJob"));
+		Assert.Equal(2, PlayerPrefs.GetInt("lastLevelWithHint"));
+
+		VideoReward.ready = false;
+		PlayerPrefs.SetInt("levelsProgress", 1);
+		w.Relaunch();
+		w.Load(2, null, 2f);
+		w.Do("tap ClickPlay");
+		w.Do("wait 1");
+		Assert.False(World.Shown("BtnSolution/VideoIcon"));
+		w.Do("tap BtnSolution");
+		w.Do("wait 5");
+		Assert.False(World.Shown("Puzzle"));
+		Assert.True(World.Shown("GoodJob"));
+	}
+
+	[Fact]
+	public void TutorialHandShowsTheOnlyTileThatTurnsAndWinningMarksItDone()
+	{
+		using World w = new World();
+		w.Load(2, null, 2f);
+		w.Do("tap ClickPlay");
+		w.Do("wait 3.5");
+		Assert.True(World.Shown("TutoHand"));
+		Transform hand = World.Find<TutoHandAnim>().transform;
+		string board = w.Do("screen").Split("board")[1];
+		string other = hand.parent.name == "slot-00" ? "slot-01" : "slot-00";
+		w.Do("tap " + other);
+		w.Do("wait 0.5");
+		Assert.Equal(board, w.Do("screen").Split("board")[1]);
+		for (int i = 0; i < 20 && World.Shown("TutoHand"); i++)
+		{
+			w.Do("tap " + hand.parent.name);
+			w.Do("wait 0.5");
+		}
+		w.Do("wait 3");
+		Assert.True(World.Shown("GoodJob"));
+		Assert.Equal(1, PlayerPrefs.GetInt("tutoDone_0"));
+	}
+	[Fact]
+	public void DailyCalendarOpensADayLevelAndMarksItDoneOnAWin()
+	{
+		using World w = new World();
+		DateTime today = Calendar.today, month = today.AddMonths(-1), day = new DateTime(month.Year, month.Month, 20);
+		PlayerPrefs.SetString("installDate", new DateTime(month.Year, month.Month, 15).ToString("o"));
+		w.Load(2, null, 2f);
+		w.Do("tap OpenCalendar");
+		w.Do("wait 1");
+		string days = w.Do("screen");
+		Assert.Contains($"{today.Day:D2}*", days);
+		if (today.Day > 1) Assert.Contains("01+", days);
+		if (today.Day < DateTime.DaysInMonth(today.Year, today.Month)) Assert.Contains($"{today.Day + 1:D2}-", days);
+		w.Do("tap PreviousMonth");
+		days = w.Do("screen");
+		Assert.Contains("14x", days);
+		Assert.Contains("15+", days);
+		w.Do("tap Day-20");
+		w.Do("wait 1");
+		Assert.True(World.Shown("DailyUI"));
+		Assert.Equal(Calendar.GetStringDate(day, DayFormat.YearMonthDay).ToUpper(), Text("DailyDate"));
+		Solve(w, Calendar.GetLevelIdNeedToLoad(day));
+		w.Do("wait 3");
+		w.Do("tap Click_Home_From_InGame:GoodJob");
+		w.Do("wait 1");
+		w.Do("tap OpenCalendar");
+		w.Do("wait 1");
+		Assert.Contains("20v", w.Do("screen"));
+	}
+	[Fact]
+	public void RateAndSharePromptsShowAtTheThresholdAndStoreEachAnswer()
+	{
+		using World w = new World();
+		PlayerPrefs.SetInt("ask4_nbCheck", 10);
+		w.Load(2, null, 1f);
+		Assert.True(World.Shown("AskFor/RateA"));
+		Assert.Equal(TextManager.translate["ask4rate_A"], Text("AskText"));
+		w.Do("tap ClickRateA_Yes");
+		w.Do("wait 1");
+		Assert.Equal(1, PlayerPrefs.GetInt("ask4_firstAnswer"));
+		Assert.True(World.Shown("AskFor/RateB"));
+		w.Do("tap ClickRateB_Yes");
+		w.Do("wait 1");
+		Assert.Equal(1, PlayerPrefs.GetInt("ask4Rate_never"));
+		Assert.False(World.Shown("AskFor"));
+		Assert.True(World.Shown("Home"));
+
+		PlayerPrefs.SetInt("ask4_nbCheck", 10);
+		PlayerPrefs.SetInt("ask4_firstAnswer", 2);
+		PlayerPrefs.SetInt("ask4Rate_never", 0);
+		w.Relaunch();
+		w.Load(2, null, 1f);
+		Assert.True(World.Shown("AskFor/RateC"));
+		string url = w.Do("tap ClickRateC_SendFeedback");
+		Assert.Contains("OpenURL: mailto:", url);
+		Assert.Contains(Uri.EscapeDataString(TextManager.translate["app_name"]), url);
+		Assert.Equal(1, PlayerPrefs.GetInt("ask4Rate_never"));
+
+		PlayerPrefs.SetInt("ask4_nbCheck", 20);
+		w.Relaunch();
+		w.Load(2, null, 1f);
+		Assert.True(World.Shown("AskFor/Share"));
+		w.Do("tap ClickShare_No");
+		Assert.Equal(1, PlayerPrefs.GetInt("ask4Share_never"));
+	}
+
+	[Fact]
+	public void ServicesPanelReadsConnectOrDisconnectAndFlips()
+	{
+		using World w = new World();
+		w.Load(2, null, 1f);
+		w.Do("tap GoGPGS");
+		w.Do("wait 1");
+		Assert.Equal("DISCONNECT", Text("ConnectText"));
+		w.Do("tap ClickConnect");
+		Assert.Equal("CONNECT", Text("ConnectText"));
+		w.Do("tap ClickConnect");
+		Assert.Equal("DISCONNECT", Text("ConnectText"));
+	}
+
+	[Fact]
+	public void AmazonBuildDropsHidesShowsAndMovesItsObjects()
+	{
+		using World w = new World();
+		AndroidPlugin.Core.amazonBuild = true;
+		w.Load(2, null, 1f);
+		Assert.Null(Shell.Find("HomeUI/GoGPGS"));
+		Assert.False(World.Shown("Curtain"));
+		Assert.Equal(new Vector2(0f, -200f), ((RectTransform)Shell.Find("GoSettings").transform).anchoredPosition);
+		w.Do("tap GoSettings");
+		w.Do("wait 1");
+		Assert.True(World.Shown("AmazonLogo"));
+		Assert.Null(Shell.Find("Settings/GoGPGS"));
+		Assert.DoesNotContain(Host.Objects, g => g.name == "RestorePurchases");
+	}
+}
