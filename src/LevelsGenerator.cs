@@ -111,6 +111,7 @@ public class LevelsGenerator : MonoBehaviour
 
             List<int> leaves = new List<int>();
             for (int i = 0; i < n; i++) if (sp[i] == 0 && Bits(open[i]) == 1) leaves.Add(i);
+            if (leaves.Count < nbTargets - nbMixed && attempt < 100) continue;
             for (int k = Mathf.Max(1, nbTargets - nbMixed); k > 0 && leaves.Count > 0; k--)
             {
                 int l = Random.Range(0, leaves.Count);

@@ -35,12 +35,12 @@ public class BoardRulesTests
 	public void ClassicFloodFollowsFacingOpenSides(int scene)
 	{
 		using World w = new World();
-		Game g = Play(w, scene, "Size03x03:classic:0:110_100_200_101_100_421_100_101_420");
-		Assert.Equal("111001000", Linked(g));
+		Game g = Play(w, scene, "Size03x03:classic:0:401_300_403_222_312_200_403_101_420");
+		Assert.Equal("010111000", Linked(g));
 		Assert.Equal(1, g.NbConnected);
 		Assert.Equal("1/2", g.txt_targets.text);
 		if (scene == 3) return;
-		Level("Size03x03:classic:0:412_100_200_101_100_421_100_101_420");
+		Level("Size03x03:classic:0:401_300_403_222_412_200_403_101_420");
 		Assert.Equal("000000000", Linked(g));
 		Assert.Equal("0/2", g.txt_targets.text);
 	}
@@ -110,5 +110,120 @@ public class BoardRulesTests
 		Host.Run(0.3f);
 		w.Do("tap slot-02");
 		Assert.Equal(("T", false), (Open(t), t.linkedToStart));
+	}
+
+	[Fact]
+	public void LevelLineGivesSizeModeTimerAndTokens()
+	{
+		using World w = new World();
+		w.Load(2);
+		Game g = Game.Instance;
+		string[] levels = g.levelsList.text.Split('\n'), soluces = g.solucesList.text.Split('\n');
+		int n = System.Array.FindIndex(levels, l => l.StartsWith("Size04x04:colorsLoopMix:1:")) + 1;
+		g.LoadLevelDatas(n);
+		Assert.Equal((GameSize.Size04x04, GameMode.Colors, true, true, true, levels[n - 1].Split(':')[3].Trim()), (g.size, g.gameMode, g.useLoop, g.useMixColors, g.useTimer, Game.levelContent));
+		g.LoadLevelDatas(1);
+		Assert.Equal((GameSize.Size03x03, GameMode.Classic, false, false, false), (g.size, g.gameMode, g.useLoop, g.useMixColors, g.useTimer));
+		g.solution = true;
+		g.LoadLevelDatas(n);
+		Assert.Equal(soluces[n - 1].Split(':')[3].Trim(), Game.levelContent);
+		g.solution = false;
+		g.onTuto = true;
+		g.LoadLevelDatas(n);
+		Assert.Equal(soluces[n - 1].Split(':')[3].Trim(), Game.levelContent);
+		Assert.NotEqual(levels[n - 1], soluces[n - 1]);
+	}
+
+	[Fact]
+	public void TimerCountsWhilePlayingAndEndsTheGameOnceAtTheLimit()
+	{
+		using World w = new World();
+		VideoReward.ready = true;
+		string line = "Size03x03:classic:1:110_100_423_403_403_403_403_403_403";
+		w.Load(2, () => Game.Instance.levelsList = new TextAsset(line), 2f);
+		Assert.Equal(0f, Game.curTimer);
+		Game g = Level(line);
+		Assert.Equal(18f, Game.maxTimer);
+		w.Do("tap OpenPause");
+		Host.Run(2f);
+		w.Do("tap Resume");
+		Host.Run(2f);
+		Assert.InRange(Game.curTimer, 1.9f, 2.1f);
+		Assert.Equal("0:16", g.txt_timer.text);
+		string o = w.Do("wait 16.5") + w.Do("wait 1");
+		Assert.Single(o.Split("TrackGameOver").Skip(1));
+		Assert.True(World.Shown("GameOver") && g.btn_UA.interactable);
+		w.Do("tap Click_ExtraTime");
+		Assert.True(World.Shown("InGame") && !World.Shown("GameOver"));
+		Assert.Equal(48f, Game.maxTimer);
+		o = w.Do("wait 31");
+		Assert.Single(o.Split("TrackGameOver").Skip(1));
+		Assert.False(g.btn_UA.interactable);
+	}
+
+	[Fact]
+	public void FlatTimerGaugeEmptiesToGameOver()
+	{
+		using World w = new World();
+		Game2D g = (Game2D)Play(w, 3, "Size03x03:classic:1:110_100_423_403_403_403_403_403_403");
+		Host.Run(6f);
+		Assert.InRange(g.timerJauge.value, 0.64f, 0.69f);
+		Assert.True(g.timerJauge.gameObject.activeSelf);
+		Host.Run(12.5f);
+		Assert.Equal((0f, "GAME OVER"), (g.timerJauge.value, g.txt_targets.text));
+	}
+
+	static int Mask(BtnSlot3D s) => (s.pathesParams.top.pathOpened ? 1 : 0) | (s.pathesParams.left.pathOpened ? 2 : 0) | (s.pathesParams.bottom.pathOpened ? 4 : 0) | (s.pathesParams.right.pathOpened ? 8 : 0);
+
+	static int Next(BtnSlot3D s, int d) => new[] { s.pathesParams.top, s.pathesParams.left, s.pathesParams.bottom, s.pathesParams.right }[d].nextSlotID;
+
+	static int Rot(int m, int t) => t == 0 ? m : Rot(((m >> 1) | (m << 3)) & 15, t - 1);
+
+	// Some turns of each tile (t[k] quarter turns) for which every open side meets an open side, and the board's own check then connects every target.
+	static bool Solvable(Game3D g, int[] t, int i)
+	{
+		if (i == t.Length)
+		{
+			for (int k = 0; k < t.Length; k++) for (int r = 0; r < t[k]; r++) g.btns[k].Turn(true);
+			g.CheckAllLinks();
+			bool ok = g.NbConnected == g.NbTargets;
+			for (int k = 0; k < t.Length; k++) for (int r = t[k]; r % 4 != 0; r++) g.btns[k].Turn(true);
+			return ok;
+		}
+		int m0 = Mask(g.btns[i]);
+		for (t[i] = 0; t[i] < 4; t[i]++)
+		{
+			int m = Rot(m0, t[i]);
+			bool fits = Enumerable.Range(0, t[i]).All(s => Rot(m0, s) != m) && Enumerable.Range(0, 4).All(d => Next(g.btns[i], d) is int j
+				&& (j < 0 ? (m >> d & 1) == 0 : j > i || (m >> d & 1) == (Rot(Mask(g.btns[j]), t[j]) >> (d + 2) % 4 & 1)));
+			if (fits && Solvable(g, t, i + 1)) return true;
+		}
+		return false;
+	}
+
+	[Theory]
+	[InlineData(GameMode.Classic, false, false)]
+	[InlineData(GameMode.Classic, true, false)]
+	[InlineData(GameMode.Colors, false, false)]
+	[InlineData(GameMode.Colors, true, true)]
+	public void GeneratorGivesSolvableBoardsWithinItsCounts(GameMode mode, bool loop, bool mix)
+	{
+		using World w = new World();
+		w.Load(2, () => { Game g = Game.Instance; g.levelsList = null; g.generateRandom = true; g.gameMode = mode; g.useLoop = loop; g.useMixColors = mix; });
+		Game3D g = (Game3D)Game.Instance;
+		for (int b = 0; b < 10; b++)
+		{
+			g.NewGame(false);
+			List<BtnSlot3D> sources = g.btns.Where(s => s.SpType == SlotSpType.Start).ToList();
+			Assert.All(g.btns, s => Assert.InRange((int)s.type, (int)SlotType.Straight, (int)SlotType.End));
+			Assert.DoesNotContain(sources, s => s.type == SlotType.End);
+			Assert.InRange(sources.Count, mode == GameMode.Colors ? g.minColors : 1, mode == GameMode.Colors ? g.maxColors : 1);
+			Assert.Equal(g.NbTargets, g.btns.Count(s => s.SpType == SlotSpType.End));
+			Assert.InRange(g.NbTargets, 6, 8);
+			if (mode == GameMode.Colors) Assert.DoesNotContain(g.btns, s => s.SpType == SlotSpType.End && s.mainColor == SlotTargetColor.None);
+			Assert.Equal(loop, g.btns.Any(s => s.g_holes.Any(h => h.activeSelf)));
+			Assert.True(g.NbConnected < g.NbTargets);
+			Assert.True(Solvable(g, new int[g.btns.Count], 0), "board " + b);
+		}
 	}
 }

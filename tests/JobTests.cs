@@ -291,4 +291,165 @@ public class JobTests
 		Assert.Null(Shell.Find("Settings/GoGPGS"));
 		Assert.DoesNotContain(Host.Objects, g => g.name == "RestorePurchases");
 	}
+	[Fact]
+	public void Board2DTurnsATileAndASolvedLevelShowsGoodJobAndNext()
+	{
+		using World w = new World();
+		w.Load(3);
+		string board = w.Do("screen").Split("board")[1];
+		w.Do("tap slot-00");
+		w.Do("wait 0.3");
+		Assert.NotEqual(board, w.Do("screen").Split("board")[1]);
+		for (int i = 0; i < 3; i++) { w.Do("tap slot-00"); w.Do("wait 0.3"); }
+		Assert.Equal(board, w.Do("screen").Split("board")[1]);
+		Assert.False(World.Shown("BtnNext"));
+		Solve(w, 1);
+		Assert.Equal("GOOD JOB!", Text("Targets"));
+		w.Do("tap BtnNext");
+		w.Do("wait 0.5");
+		Assert.Equal("Level 2", Text("Level"));
+		Assert.False(World.Shown("BtnNext"));
+	}
+	const string Glyphs = "·╵╴┘╷│┐┤╶└─┴┌├┬┼·╹╸┛╻┃┓┫╺┗━┻┏┣┳╋";
+
+	/// <summary>The board on screen: each tile's open sides (bits top 1, left 2, bottom 4, right 8) and its mark.</summary>
+	static List<(int sides, char mark)> Board(World w) => w.Do("screen").Split("):\n")[1].Split('\n').TakeWhile(l => l != "ok")
+		.SelectMany(l => l.PadRight(99).Substring(0, l.Length + 3 & ~3).Chunk(4)).Select(c => (Glyphs.IndexOf(c[0]) % 16, c[1])).ToList();
+
+	static int Turn(int m) => (m & 2) >> 1 | (m & 1) << 3 | (m & 8) >> 1 | (m & 4) >> 1;
+
+	/// <summary>Some turn of each tile of a 3x3 board joins the source to every target.</summary>
+	static bool Solvable(List<(int sides, char mark)> b)
+	{
+		for (int a = 0; a < 1 << 18; a++)
+		{
+			int[] s = b.Select((t, i) => { int m = t.sides; for (int k = a >> 2 * i & 3; k > 0; k--) m = Turn(m); return m; }).ToArray();
+			HashSet<int> seen = new HashSet<int> { b.FindIndex(t => t.mark == 'S') };
+			for (bool grew = true; grew;)
+			{
+				grew = false;
+				foreach (int i in seen.ToArray())
+					foreach (var (d, j) in new[] { (1, i - 3), (2, i % 3 > 0 ? i - 1 : -1), (4, i + 3), (8, i % 3 < 2 ? i + 1 : -1) })
+						if (j >= 0 && j < 9 && (s[i] & d) != 0 && (s[j] & (d < 4 ? d << 2 : d >> 2)) != 0) grew |= seen.Add(j);
+			}
+			if (b.Select((t, i) => t.mark != 'T' && t.mark != 't' || seen.Contains(i)).All(x => x)) return true;
+		}
+		return false;
+	}
+
+	[Fact]
+	public void GeneratorMakesUnsolvedBoardsWithinItsCountsThatTurningCanSolve()
+	{
+		using World w = new World();
+		UnityEngine.Random.InitState(7);
+		foreach (var (mode, loop, mix) in new[] { (GameMode.Classic, false, false), (GameMode.Classic, true, false), (GameMode.Colors, false, false), (GameMode.Colors, true, true) })
+		{
+			w.Relaunch();
+			w.Load(2, () => { Game3D g = World.Find<Game3D>(); g.levelsList = null; g.generateRandom = true; g.gameMode = mode; g.useLoop = loop; g.useMixColors = mix; });
+			var b = Board(w);
+			int sources = b.Count(t => t.mark == 'S'), targets = b.Count(t => t.mark == 'T' || t.mark == 't');
+			Assert.Equal(25, b.Count);
+			Assert.InRange(sources, 1, mode == GameMode.Colors ? 3 : 1);
+			Assert.InRange(targets, mode == GameMode.Colors ? 1 : 6, 10);
+			Assert.DoesNotContain(b, t => t.sides == 15 || t.sides == 0);
+			Assert.DoesNotContain(b, t => t.mark == 'S' && (t.sides & t.sides - 1) == 0);
+			Assert.NotEqual(targets + "/" + targets, Text("Targets"));
+			if (loop) Assert.Contains(Host.Objects, g => g.name.StartsWith("Hole_") && g.activeInHierarchy);
+		}
+		w.Relaunch();
+		w.Load(2, () => { Game3D g = World.Find<Game3D>(); g.levelsList = null; g.generateRandom = true; g.size = GameSize.Size03x03; });
+		Assert.True(Solvable(Board(w)));
+		w.Relaunch();
+		w.Load(3, () => { Game2D g = World.Find<Game2D>(); g.levelsList = null; g.generateRandom = true; });
+		Assert.Single(Board(w), t => t.mark == 'S');
+		Assert.InRange(Board(w).Count(t => t.mark == 'T' || t.mark == 't'), 6, 8);
+	}
+	[Fact]
+	public void HomeWidgetsFadeFlyDragDropAndBump()
+	{
+		using World w = new World();
+		w.Load(2, null, 0f);
+		Assert.Equal(1f, Shell.Find("LevelFade").GetComponent<Image>().color.a);
+		w.Do("wait 2");
+		Assert.Equal(0f, Shell.Find("LevelFade").GetComponent<Image>().color.a);
+		w.Do("drag 540 1700");
+		w.Do("press Panneau");
+		w.Do("drag 700 1500");
+		Assert.Contains("sign pulled", w.Do("screen"));
+		w.Do("release Panneau");
+		w.Do("wait 1");
+		Assert.DoesNotContain("sign pulled", w.Do("screen"));
+		w.Do("drag 540 1700");
+		w.Do("press Tirette");
+		w.Do("drag 540 1300");
+		w.Do("release Tirette");
+		w.Do("wait 2");
+		Assert.Contains("curtain down", w.Do("screen"));
+		w.Do("press ClickPlay");
+		w.Do("wait 0.1");
+		Assert.True(Shell.Find("PlayFX").GetComponent<ParticleSystem>().isPlaying);
+		Assert.InRange(Shell.Find("ClickPlay").transform.localEulerAngles.z, 1f, 8f);
+		for (int i = 0; i < 20 && World.Find<BirdSpawner>().parent.childCount == 0; i++) w.Do("wait 0.5");
+		Transform bird = World.Find<BirdSpawner>().parent.GetChild(0);
+		Vector3 at = bird.position;
+		w.Do("wait 0.2");
+		Assert.NotEqual(at, bird.position);
+	}
+
+	[Fact]
+	public void BoardWidgetsHandSliderAndSquirrel()
+	{
+		using World w = new World();
+		w.Load(2, null, 2f);
+		w.Do("tap ClickPlay");
+		w.Do("wait 4");
+		Transform hand = World.Find<TutoHandAnim>().transform;
+		Assert.Equal(1f, hand.GetComponent<SpriteRenderer>().color.a);
+		float y = hand.localPosition.y;
+		w.Do("wait 0.3");
+		Assert.NotEqual(y, hand.localPosition.y);
+		w.Do("press SliderClassic");
+		w.Do("wait 1");
+		w.Do("slide SliderClassic 0.25");
+		w.Do("release SliderClassic");
+		Assert.Contains("board turned 270°", w.Do("screen"));
+		Transform bush = UnityEngine.Object.FindObjectsOfType<BuissonCollider>().First(b => b.containSquirrel).transform;
+		Assert.False(World.Shown("Squirrel"));
+		w.Do($"tap {bush.parent.parent.name}/{bush.parent.name}/Bush");
+		Assert.True(World.Shown("Squirrel"));
+	}
+
+	[Fact]
+	public void UtilitiesPadJoinCopyFilesAndMapDatesToLevels()
+	{
+		Assert.Equal("07", Nix.Text.Utils.int2String00(7));
+		Assert.Equal("123", Nix.Text.Utils.int2String00(123));
+		Assert.Equal("042", Nix.Text.Utils.int2String000(42));
+		Assert.Equal("0005", Nix.Text.Utils.int2String0000(5));
+		Assert.Equal("a-b", Nix.Text.Utils.JoinStringArray(new[] { "a", "b" }, "-"));
+		string file = Path.GetTempFileName();
+		WorkAround.IO.File.WriteAllText(file, "river");
+		Assert.Equal("river", WorkAround.IO.File.ReadAllText(file));
+		WorkAround.IO.File.WriteAllBytes(file, new byte[] { 1, 2 });
+		Assert.Equal(new byte[] { 1, 2 }, WorkAround.IO.File.ReadAllBytes(file));
+		File.Delete(file);
+
+		DateTime day = new DateTime(2026, 5, 10);
+		Assert.Equal("2026", Calendar.GetStringDate(day, DayFormat.Year));
+		Assert.Equal("May 2026", Calendar.GetStringDate(day, DayFormat.YearMonth));
+		Assert.Equal("May 10 2026", Calendar.GetStringDate(day, DayFormat.YearMonthDay).Replace(",", ""));
+		Assert.Equal(1, Calendar.GetLevelFromDate(new DateTime(2017, 1, 1)));
+		Assert.Equal(2, Calendar.GetLevelFromDate(new DateTime(2017, 11, 11)));
+		Assert.Equal(366, Calendar.GetLevelIdNeedToLoad(new DateTime(2018, 11, 10)));
+		int id = Calendar.GetLevelIdNeedToLoad(day);
+		Assert.InRange(id, 1, 365);
+		Assert.Equal(id, Calendar.GetLevelIdNeedToLoad(day));
+
+		using World w = new World();
+		w.Load(2, null, 1f);
+		World.Find<Home>().ClickDailyChallenge(10, 5, 2026);
+		w.Do("wait 1");
+		Assert.True(World.Shown("DailyUI"));
+		Assert.Equal(Tokens("levels", id).Length, Board(w).Count);
+	}
 }
