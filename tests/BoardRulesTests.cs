@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class BoardRulesTests
 {
-	// Level line(s) as the inspector's levels list; the 3D game plays line 2 (line 1 is prepared behind home), the 2D game line 1.
+	// The line is the levels list (set as the inspector would); level 2 is played, as level 1 is a tutorial on the 3D board.
 	static Game Play(World w, int scene, string line)
 	{
 		w.Load(scene, () => Game.Instance.levelsList = new TextAsset(line + "\n" + line));
@@ -22,18 +22,16 @@ public class BoardRulesTests
 
 	static string Linked(Game g) => string.Concat(Tiles(g).Select(s => s.linkedToStart ? "1" : "0"));
 
-	static List<BtnSlot> Tiles(Game g) => g is Game3D a ? a.btns.Cast<BtnSlot>().ToList() : ((Game2D)g).btns.Cast<BtnSlot>().ToList();
+	static List<BtnSlot> Tiles(dynamic g) => Enumerable.Cast<BtnSlot>((IEnumerable<object>)g.btns).ToList();
 
-	static string Open(BtnSlot s) => s is BtnSlot3D a ? Sides(a.pathesParams.top.pathOpened, a.pathesParams.left.pathOpened, a.pathesParams.bottom.pathOpened, a.pathesParams.right.pathOpened)
-		: Sides(((BtnSlot2D)s).pathesParams.top.pathOpened, ((BtnSlot2D)s).pathesParams.left.pathOpened, ((BtnSlot2D)s).pathesParams.bottom.pathOpened, ((BtnSlot2D)s).pathesParams.right.pathOpened);
-
-	static string Sides(bool t, bool l, bool b, bool r) => (t ? "T" : "") + (l ? "L" : "") + (b ? "B" : "") + (r ? "R" : "");
+	static string Open(dynamic s) => (s.pathesParams.top.pathOpened ? "T" : "") + (s.pathesParams.left.pathOpened ? "L" : "") + (s.pathesParams.bottom.pathOpened ? "B" : "") + (s.pathesParams.right.pathOpened ? "R" : "");
 
 	[Theory]
 	[InlineData(2)]
 	[InlineData(3)]
 	public void ClassicFloodFollowsFacingOpenSides(int scene)
 	{
+		// The source (4) reaches 1, 3 (a target) and 5, whose other open sides face closed sides of 0, 2 and 8; an End-shaped source floods nothing.
 		using World w = new World();
 		Game g = Play(w, scene, "Size03x03:classic:0:401_300_403_222_312_200_403_101_420");
 		Assert.Equal("010111000", Linked(g));
@@ -45,6 +43,7 @@ public class BoardRulesTests
 		Assert.Equal("0/2", g.txt_targets.text);
 	}
 
+	// Violet from red and blue sides, green from blue and yellow on one side, orange, white from three; last, violet fed red and yellow.
 	[Theory]
 	[InlineData(2, "4010_1112_4010_1101_2214_4020_4030_4030_4030", 1)]
 	[InlineData(3, "4010_1112_4010_1101_2214_4020_4030_4030_4030", 1)]
@@ -219,7 +218,7 @@ public class BoardRulesTests
 			Assert.DoesNotContain(sources, s => s.type == SlotType.End);
 			Assert.InRange(sources.Count, mode == GameMode.Colors ? g.minColors : 1, mode == GameMode.Colors ? g.maxColors : 1);
 			Assert.Equal(g.NbTargets, g.btns.Count(s => s.SpType == SlotSpType.End));
-			Assert.InRange(g.NbTargets, 6, 8);
+			Assert.InRange(g.NbTargets, 6, 8); // 24% to 34% of the 5x5 cells
 			if (mode == GameMode.Colors) Assert.DoesNotContain(g.btns, s => s.SpType == SlotSpType.End && s.mainColor == SlotTargetColor.None);
 			Assert.Equal(loop, g.btns.Any(s => s.g_holes.Any(h => h.activeSelf)));
 			Assert.True(g.NbConnected < g.NbTargets);

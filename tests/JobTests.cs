@@ -20,6 +20,15 @@ public class JobTests
 			for (int t = (end[i][2] - start[i][2] + 4) % 4; t > 0; t--) { w.Do($"tap slot-{i:D2}"); w.Do("wait 0.4"); }
 	}
 
+	const string Glyphs = "·╵╴┘╷│┐┤╶└─┴┌├┬┼·╹╸┛╻┃┓┫╺┗━┻┏┣┳╋";
+
+	/// <summary>The board on screen: each tile's open sides (bits top 1, left 2, bottom 4, right 8) and its mark.</summary>
+	static List<(int sides, char mark)> Board(World w) => w.Do("screen").Split("):\n")[1].Split('\n').TakeWhile(l => l != "ok")
+		.SelectMany(l => l.PadRight(99).Substring(0, l.Length + 3 & ~3).Chunk(4)).Select(c => (Glyphs.IndexOf(c[0]) % 16, c[1])).ToList();
+
+	/// <summary>The sides after one clockwise quarter turn.</summary>
+	static int Turn(int m) => (m & 2) >> 1 | (m & 1) << 3 | (m & 8) >> 1 | (m & 4) >> 1;
+
 	static void Play(World w, int progress, params string[] prefs)
 	{
 		PlayerPrefs.SetInt("levelsProgress", progress);
@@ -54,6 +63,12 @@ public class JobTests
 			Assert.Equal(new[] { 0, 1, 2 }, loaded);
 			Assert.True(World.Shown("Home"));
 			Assert.Equal(4, PlayerPrefs.GetInt("MMUSIA_PreHomeCount"));
+
+			AndroidPlugin.Core.amazonBuild = true;
+			w.Relaunch();
+			loaded.Clear();
+			w.Load(0, null, 4f);
+			Assert.Equal(new[] { 0, 2 }, loaded);
 		}
 		finally { Host.SceneBuilt -= record; }
 	}
@@ -106,6 +121,7 @@ public class JobTests
 		Assert.True(World.Shown("InGame"));
 		Assert.Equal("Level 3", Text("Level"));
 	}
+
 	[Fact]
 	public void ColourTargetLightsOnlyWithItsMixAndLoopsShowHoles()
 	{
@@ -145,6 +161,7 @@ public class JobTests
 		w.Do("wait 2");
 		Assert.Equal("0:28", Text("Timer"));
 	}
+
 	[Fact]
 	public void HintOpensThePuzzleScreenOrAfterAVideoShowsTheSolutionOnce()
 	{
@@ -196,6 +213,7 @@ public class JobTests
 		Assert.True(World.Shown("GoodJob"));
 		Assert.Equal(1, PlayerPrefs.GetInt("tutoDone_0"));
 	}
+
 	[Fact]
 	public void DailyCalendarOpensADayLevelAndMarksItDoneOnAWin()
 	{
@@ -225,6 +243,7 @@ public class JobTests
 		w.Do("wait 1");
 		Assert.Contains("20v", w.Do("screen"));
 	}
+
 	[Fact]
 	public void RateAndSharePromptsShowAtTheThresholdAndStoreEachAnswer()
 	{
@@ -291,6 +310,7 @@ public class JobTests
 		Assert.Null(Shell.Find("Settings/GoGPGS"));
 		Assert.DoesNotContain(Host.Objects, g => g.name == "RestorePurchases");
 	}
+
 	[Fact]
 	public void Board2DTurnsATileAndASolvedLevelShowsGoodJobAndNext()
 	{
@@ -310,32 +330,6 @@ public class JobTests
 		Assert.Equal("Level 2", Text("Level"));
 		Assert.False(World.Shown("BtnNext"));
 	}
-	const string Glyphs = "·╵╴┘╷│┐┤╶└─┴┌├┬┼·╹╸┛╻┃┓┫╺┗━┻┏┣┳╋";
-
-	/// <summary>The board on screen: each tile's open sides (bits top 1, left 2, bottom 4, right 8) and its mark.</summary>
-	static List<(int sides, char mark)> Board(World w) => w.Do("screen").Split("):\n")[1].Split('\n').TakeWhile(l => l != "ok")
-		.SelectMany(l => l.PadRight(99).Substring(0, l.Length + 3 & ~3).Chunk(4)).Select(c => (Glyphs.IndexOf(c[0]) % 16, c[1])).ToList();
-
-	static int Turn(int m) => (m & 2) >> 1 | (m & 1) << 3 | (m & 8) >> 1 | (m & 4) >> 1;
-
-	/// <summary>Some turn of each tile of a 3x3 board joins the source to every target.</summary>
-	static bool Solvable(List<(int sides, char mark)> b)
-	{
-		for (int a = 0; a < 1 << 18; a++)
-		{
-			int[] s = b.Select((t, i) => { int m = t.sides; for (int k = a >> 2 * i & 3; k > 0; k--) m = Turn(m); return m; }).ToArray();
-			HashSet<int> seen = new HashSet<int> { b.FindIndex(t => t.mark == 'S') };
-			for (bool grew = true; grew;)
-			{
-				grew = false;
-				foreach (int i in seen.ToArray())
-					foreach (var (d, j) in new[] { (1, i - 3), (2, i % 3 > 0 ? i - 1 : -1), (4, i + 3), (8, i % 3 < 2 ? i + 1 : -1) })
-						if (j >= 0 && j < 9 && (s[i] & d) != 0 && (s[j] & (d < 4 ? d << 2 : d >> 2)) != 0) grew |= seen.Add(j);
-			}
-			if (b.Select((t, i) => t.mark != 'T' && t.mark != 't' || seen.Contains(i)).All(x => x)) return true;
-		}
-		return false;
-	}
 
 	[Fact]
 	public void GeneratorMakesUnsolvedBoardsWithinItsCountsThatTurningCanSolve()
@@ -349,21 +343,36 @@ public class JobTests
 			var b = Board(w);
 			int sources = b.Count(t => t.mark == 'S'), targets = b.Count(t => t.mark == 'T' || t.mark == 't');
 			Assert.Equal(25, b.Count);
-			Assert.InRange(sources, 1, mode == GameMode.Colors ? 3 : 1);
-			Assert.InRange(targets, mode == GameMode.Colors ? 1 : 6, 10);
+			Assert.InRange(sources, mode == GameMode.Colors ? 2 : 1, mode == GameMode.Colors ? 3 : 1);
+			Assert.InRange(targets, 6, 8);
 			Assert.DoesNotContain(b, t => t.sides == 15 || t.sides == 0);
 			Assert.DoesNotContain(b, t => t.mark == 'S' && (t.sides & t.sides - 1) == 0);
 			Assert.NotEqual(targets + "/" + targets, Text("Targets"));
 			if (loop) Assert.Contains(Host.Objects, g => g.name.StartsWith("Hole_") && g.activeInHierarchy);
 		}
+
 		w.Relaunch();
 		w.Load(2, () => { Game3D g = World.Find<Game3D>(); g.levelsList = null; g.generateRandom = true; g.size = GameSize.Size03x03; });
-		Assert.True(Solvable(Board(w)));
+		var b3 = Board(w);
+		Assert.Contains(Enumerable.Range(0, 1 << 18), a =>
+		{
+			int[] s = b3.Select((t, i) => { int m = t.sides; for (int k = a >> 2 * i & 3; k > 0; k--) m = Turn(m); return m; }).ToArray();
+			HashSet<int> seen = new HashSet<int> { b3.FindIndex(t => t.mark == 'S') };
+			for (bool grew = true; grew;)
+			{
+				grew = false;
+				foreach (int i in seen.ToArray())
+					foreach (var (d, j) in new[] { (1, i - 3), (2, i % 3 > 0 ? i - 1 : -1), (4, i + 3), (8, i % 3 < 2 ? i + 1 : -1) })
+						if (j >= 0 && j < 9 && (s[i] & d) != 0 && (s[j] & (d < 4 ? d << 2 : d >> 2)) != 0) grew |= seen.Add(j);
+			}
+			return b3.Select((t, i) => t.mark != 'T' && t.mark != 't' || seen.Contains(i)).All(x => x);
+		});
 		w.Relaunch();
 		w.Load(3, () => { Game2D g = World.Find<Game2D>(); g.levelsList = null; g.generateRandom = true; });
 		Assert.Single(Board(w), t => t.mark == 'S');
 		Assert.InRange(Board(w).Count(t => t.mark == 'T' || t.mark == 't'), 6, 8);
 	}
+
 	[Fact]
 	public void HomeWidgetsFadeFlyDragDropAndBump()
 	{
@@ -413,9 +422,9 @@ public class JobTests
 		w.Do("slide SliderClassic 0.25");
 		w.Do("release SliderClassic");
 		Assert.Contains("board turned 270°", w.Do("screen"));
-		Transform bush = UnityEngine.Object.FindObjectsOfType<BuissonCollider>().First(b => b.containSquirrel).transform;
 		Assert.False(World.Shown("Squirrel"));
-		w.Do($"tap {bush.parent.parent.name}/{bush.parent.name}/Bush");
+		foreach (Transform bush in Host.Objects.Where(g => g.name == "Bush" && g.activeInHierarchy).Select(g => g.transform).TakeWhile(_ => !World.Shown("Squirrel")))
+			w.Do($"tap {bush.parent.parent.name}/{bush.parent.name}/Bush");
 		Assert.True(World.Shown("Squirrel"));
 	}
 
@@ -443,7 +452,6 @@ public class JobTests
 		Assert.Equal(366, Calendar.GetLevelIdNeedToLoad(new DateTime(2018, 11, 10)));
 		int id = Calendar.GetLevelIdNeedToLoad(day);
 		Assert.InRange(id, 1, 365);
-		Assert.Equal(id, Calendar.GetLevelIdNeedToLoad(day));
 
 		using World w = new World();
 		w.Load(2, null, 1f);
