@@ -119,6 +119,9 @@ public static class Scenes
 		return m;
 	}
 
+	/// <summary>A tween curve that goes to its end value and comes back to where it started.</summary>
+	static AnimationCurve BackAndForth() => new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
+
 	static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
 
 	static TextAsset Data(string name) => new TextAsset(File.ReadAllText(Path.Combine(DataPath, name + ".txt"))) { name = name };
@@ -133,8 +136,8 @@ public static class Scenes
 		Canvas c = Add<Canvas>(r);
 		ui = Add<UI>(r);
 		click = null;
-		c.worldCamera = Go("UICamera", null).AddComponent<Camera>();
-		Go("EventSystem", null).AddComponent<EventSystem>();
+		c.worldCamera = Go("UICamera", r).AddComponent<Camera>();
+		Go("EventSystem", r).AddComponent<EventSystem>();
 		return c;
 	}
 
@@ -142,8 +145,9 @@ public static class Scenes
 
 	static void Splash()
 	{
-		RectTransform splash = Rect("Splash", Canvas("SplashCanvas").transform);
-		MagmaLoading loading = Add<MagmaLoading>(splash);
+		Canvas canvas = Canvas("SplashCanvas");
+		RectTransform splash = Rect("Splash", canvas.transform);
+		MagmaLoading loading = Add<MagmaLoading>(canvas);
 		loading.displayIntroSceneAfterXLaunch = 3;
 		loading.back = Add<RawImage>(Rect("Back", splash));
 		loading.back.texture = Tex("splash_back", 1080, 1920);
@@ -215,6 +219,7 @@ public static class Scenes
 		BtnOnPress press = Add<BtnOnPress>(play);
 		UITweenRotation bump = Add<UITweenRotation>(play);
 		bump.to = new Vector3(0f, 0f, 8f);
+		bump.curve = BackAndForth();
 		bump.time = 0.3f;
 		press.autoBump = true;
 		press.t_part = Fx("PlayFX", homeUI).transform;
@@ -352,7 +357,7 @@ public static class Scenes
 			foreach (string m in methods) Btn(g, null, ask, m);
 			return g.gameObject;
 		}
-		ask.ask4RateBtns = new[] { Group("RateA", "ClickRateA_Yes", "ClickRateA_No", "ClickRate_Never"), Group("RateB", "ClickRateB_Yes", "ClickRateB_Later"), Group("RateC", "ClickRateC_SendFeedback", "ClickRateC_Later") };
+		ask.ask4RateBtns = new[] { Group("RateA", "ClickRateA_Yes", "ClickRateA_No"), Group("RateB", "ClickRateB_Yes", "ClickRateB_Later", "ClickRate_Never"), Group("RateC", "ClickRateC_SendFeedback", "ClickRateC_Later", "ClickRate_Never") };
 		ask.ask4ShareBtn = Group("Share", "ClickShare_Yes", "ClickShare_No", "ClickShare_Later");
 
 		// The Amazon build: no Google services, no curtain of other games, its own logo, moved layout.
@@ -408,13 +413,14 @@ public static class Scenes
 		more.banner1 = Add<RawImage>(Rect("Banner1", bandeau));
 		more.banner1.texture = Tex("banner_moregames", 1080, 300);
 		more.banner1.rectTransform.sizeDelta = new Vector2(1080f, 250f);
-		AdvancedButton tryIt = Btn(bandeau, "TryIt", null, null);
+		more.link = "https://more-games.example/river";
+		AdvancedButton tryIt = Btn(bandeau, "TryIt", more, "ClickTryIt");
 		Add<CanvasGroup>(tryIt).alpha = 0f;
 		Add<UITweenAlpha>(tryIt).time = 0.3f;
 		RectTransform cord = Rect("Tirette", root);
 		UITweenRotation wiggle = Add<UITweenRotation>(cord);
-		wiggle.from = new Vector3(0f, 0f, -4f);
 		wiggle.to = new Vector3(0f, 0f, 4f);
+		wiggle.curve = BackAndForth();
 		wiggle.time = 0.6f;
 		Tirette t = Add<Tirette>(cord);
 		t.bandeau = bandeau;
@@ -464,15 +470,16 @@ public static class Scenes
 		s.g_SpTypes = new[] { source, target, Go("Border", t, false) };
 		string[] sides = { "Top", "Left", "Bottom", "Right" };
 		Vector3[] at = { new Vector3(0f, 0f, 0.5f), new Vector3(-0.5f, 0f, 0f), new Vector3(0f, 0f, -0.5f), new Vector3(0.5f, 0f, 0f) };
-		s.g_walls = sides.Select((n, i) =>
+		GameObject Border(string name, Vector3 pos)
 		{
-			GameObject wall = Mesh("Wall_" + n, t, stone, false, at[i]).gameObject;
-			GameObject bush = Go("Bush", wall.transform);
+			GameObject side = Mesh(name, t, stone, false, pos).gameObject;
+			GameObject bush = Go("Bush", side.transform);
 			bush.AddComponent<BuissonCollider>();
 			Mesh("Leaves", bush.transform, ground, true, new Vector3(0f, 0.4f, 0f));
-			return wall;
-		}).ToArray();
-		s.g_holes = sides.Select((n, i) => Mesh("Hole_" + n, t, stone, false, at[i]).gameObject).ToArray();
+			return side;
+		}
+		s.g_walls = sides.Select((n, i) => Border("Wall_" + n, at[i])).ToArray();
+		s.g_holes = sides.Select((n, i) => Border("Hole_" + n, at[i])).ToArray();
 		s.g_corners = new[] { "TopLeft", "LeftBottom", "BottomRight", "RightTop" }.Select(n => Mesh("Corner_" + n, t, stone, false).gameObject).ToArray();
 		s.useDecos = true;
 		s.g_decos = Enumerable.Range(0, 5).Select(i => Mesh("Deco" + i, t, ground, false).gameObject).ToArray();
@@ -491,7 +498,6 @@ public static class Scenes
 		game.ingame = ingame.gameObject;
 		game.txt_levelIG = Txt("Level", ingame);
 		game.txt_targets = Txt("Targets", ingame);
-		game.txt_timer = Txt("Timer", ingame);
 		game.timerJauge = Add<Slider>(Rect("TimerGauge", ingame, false));
 		game.timerJauge.interactable = false;
 		game.btn_next = Btn(ingame, "BtnNext", game, "BtnNext", true).gameObject;

@@ -44,6 +44,7 @@ public class Shell
 		case "release":
 			if (w.Length != 2) return w[0] + " NAME";
 			if (target == null) return "no active object " + w[1];
+			if (Covered(target)) return w[1] + " is covered by a panel";
 			if (w[0] != "release") Host.PointerDown(target);
 			if (w[0] != "press") Host.PointerUp(target);
 			if (w[0] == "tap") Host.Click(target);
@@ -93,6 +94,19 @@ public class Shell
 		return false;
 	}
 
+	/// <summary>
+	/// A shown panel takes the touch: the board's tiles and bushes answer only under the in-game
+	/// panel, unpaused; the home screen's buttons not while the rate/share prompt shows.
+	/// </summary>
+	static bool Covered(GameObject target)
+	{
+		if (Under<BtnSlot>(target.transform)) return !Game.Instance.ingame.activeInHierarchy || Game.GamePaused();
+		Home home = UnityEngine.Object.FindObjectOfType<Home>();
+		if (home == null || !AskFor.Instance.askFor.activeInHierarchy) return false;
+		for (Transform t = target.transform; t != null; t = t.parent) if (t.gameObject == home.home) return true;
+		return false;
+	}
+
 	/// <summary>Panels, touchable objects, texts, calendar, widgets and the board, as text.</summary>
 	static void Screen(TextWriter o)
 	{
@@ -102,7 +116,7 @@ public class Shell
 		List<string> touch = new List<string>();
 		foreach (GameObject g in live)
 		{
-			if (g.GetComponent<BtnSlot>() != null || g.GetComponent<CalendarDayButton>() != null || g.GetComponent<BuissonCollider>() != null) continue;
+			if (g.GetComponent<BtnSlot>() != null || g.GetComponent<CalendarDayButton>() != null || g.GetComponent<BuissonCollider>() != null || Covered(g)) continue;
 			Selectable s = g.GetComponent<Selectable>();
 			if (s is Slider slider && s.IsInteractable()) touch.Add(g.name + "=" + slider.value.ToString("0.00", CultureInfo.InvariantCulture));
 			else if (s != null ? s.IsInteractable() && !(s is Slider) : g.GetComponents<IPointerDownHandler>().Length + g.GetComponents<IPointerClickHandler>().Length > 0) touch.Add(g.name);

@@ -459,6 +459,8 @@ public class BtnSlot3D : BtnSlot
 	/// </summary>
 	public override void Turn (bool init = false)
 	{
+		if (!init && Game.clickLocked) return;
+
 		// During the tutorial, taps made while animating are dropped entirely instead of being
 		// queued.
 		if (isAnimate && Game.Instance.onTuto) {

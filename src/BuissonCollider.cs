@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// A bush on a wall of a board tile; pos is the side of that wall (g_walls order: top, left,
-/// bottom, right). Tapping the bush that hides the squirrel makes it run to another side.
+/// A bush on a wall or hole of a board tile; pos is the side of that wall or hole (g_walls and
+/// g_holes order: top, left, bottom, right). Tapping the bush that hides the squirrel makes it run
+/// to another side.
 /// </summary>
 public class BuissonCollider : MonoBehaviour, IPointerClickHandler {
 	public bool containSquirrel;
@@ -13,14 +14,15 @@ public class BuissonCollider : MonoBehaviour, IPointerClickHandler {
 	static readonly Dir[] sides = { Dir.Top, Dir.Left, Dir.Bottom, Dir.Right };
 
 	void Awake() {
-		// The side is the one of the wall the bush sits on (the wall or one of its children).
+		// The side is the one of the wall or hole the bush sits on (it or one of its children).
 		List<Transform> below = new List<Transform>();
 		for (Transform t = transform; t != null; t = t.parent) {
 			BtnSlot3D slot = t.GetComponent<BtnSlot3D>();
 			if (slot != null) {
-				for (int i = 0; i < slot.g_walls.Length && i < sides.Length; i++)
-					if (slot.g_walls[i] != null && below.Contains(slot.g_walls[i].transform))
-						pos = sides[i];
+				foreach (GameObject[] borders in new[] { slot.g_walls, slot.g_holes })
+					for (int i = 0; borders != null && i < borders.Length && i < sides.Length; i++)
+						if (borders[i] != null && below.Contains(borders[i].transform))
+							pos = sides[i];
 				break;
 			}
 			below.Add(t);

@@ -33,10 +33,10 @@ public class Game : MonoBehaviour
         }
     }
 
-    /// <summary>Number of lines of the levels list.</summary>
+    /// <summary>Number of lines of the levels list; no limit without a list.</summary>
     public static int nbMaxLevels
     {
-        get { return (Instance == null || Instance.levelsList == null) ? 0 : Instance.levelsList.text.TrimEnd('\r', '\n').Split('\n').Length; }
+        get { return (Instance == null || Instance.levelsList == null) ? int.MaxValue : Instance.levelsList.text.TrimEnd('\r', '\n').Split('\n').Length; }
     }
 
     [Header("Game")]
@@ -128,7 +128,8 @@ public class Game : MonoBehaviour
     {
         if (!forTuto && ingame != null) ingame.SetActive(true);
         Reset();
-        if (levelsList != null) LoadLevelDatas(currentLevel);
+        if (levelsList == null) onTuto = firstStepTuto = false;
+        else LoadLevelDatas(currentLevel);
         gameSize = GetSize();
         GenerateGame();
         if (!forTuto) GoInGame();

@@ -12,12 +12,12 @@ public class JobTests
 
 	static string Text(string name) => Host.Objects.First(g => g.name == name).GetComponent<Text>().text;
 
-	/// <summary>Taps slots from..to-1 of the level into their solved turn: (solved - level) mod 4 taps each.</summary>
+	/// <summary>Taps slots from..to-1 of the level into their solved turn: (solved - level) mod 4 taps each, while the board is in play.</summary>
 	static void Solve(World w, int level, int from = 0, int to = 99)
 	{
 		string[] start = Tokens("levels", level), end = Tokens("soluces", level);
 		for (int i = from; i < Math.Min(to, start.Length); i++)
-			for (int t = (end[i][2] - start[i][2] + 4) % 4; t > 0; t--) { w.Do($"tap slot-{i:D2}"); w.Do("wait 0.4"); }
+			for (int t = (end[i][2] - start[i][2] + 4) % 4; t > 0 && World.Shown("InGame"); t--) { w.Do($"tap slot-{i:D2}"); w.Do("wait 0.4"); }
 	}
 
 	const string Glyphs = "·╵╴┘╷│┐┤╶└─┴┌├┬┼·╹╸┛╻┃┓┫╺┗━┻┏┣┳╋";
@@ -78,10 +78,11 @@ public class JobTests
 	{
 		using World w = new World();
 		PlayerPrefs.SetInt("levelsProgress", 6);
-		w.Load(2, null, 2f);
+		w.Load(0, null, 4f);
 		Assert.True(PlayerPrefs.HasKey("installDate"));
 		Assert.Equal(1, PlayerPrefs.GetInt("nbLaunch"));
 		w.Do("tap GoSettings");
+		w.Do("tap Settings/GoHome");
 		w.Do("wait 1");
 		Assert.True(World.Shown("Settings"));
 		Assert.False(World.Shown("Home"));
@@ -115,6 +116,7 @@ public class JobTests
 		Assert.Equal(m + "/" + m, Text("Targets"));
 		w.Do("wait 3");
 		Assert.True(World.Shown("GoodJob"));
+		Assert.StartsWith("error", w.Shell.Execute("tap slot-00"));
 		Assert.Equal(2, PlayerPrefs.GetInt("levelsProgress"));
 		w.Do("tap BtnNext");
 		w.Do("wait 1");
@@ -196,7 +198,12 @@ public class JobTests
 		using World w = new World();
 		w.Load(2, null, 2f);
 		w.Do("tap ClickPlay");
-		w.Do("wait 3.5");
+		w.Do("wait 0.3");
+		var solved = Board(w).Select(t => t.sides).ToList();
+		w.Do("tap slot-04");
+		w.Do("wait 0.5");
+		Assert.Equal(solved, Board(w).Select(t => t.sides));
+		w.Do("wait 2.7");
 		Assert.True(World.Shown("TutoHand"));
 		Transform hand = World.Find<TutoHandAnim>().transform;
 		string board = w.Do("screen").Split("board")[1];
@@ -251,6 +258,7 @@ public class JobTests
 		PlayerPrefs.SetInt("ask4_nbCheck", 10);
 		w.Load(2, null, 1f);
 		Assert.True(World.Shown("AskFor/RateA"));
+		Assert.StartsWith("error", w.Shell.Execute("tap ClickPlay"));
 		Assert.Equal(TextManager.translate["ask4rate_A"], Text("AskText"));
 		w.Do("tap ClickRateA_Yes");
 		w.Do("wait 1");
@@ -279,6 +287,20 @@ public class JobTests
 		Assert.True(World.Shown("AskFor/Share"));
 		w.Do("tap ClickShare_No");
 		Assert.Equal(1, PlayerPrefs.GetInt("ask4Share_never"));
+
+		PlayerPrefs.SetInt("ask4_nbCheck", 9);
+		PlayerPrefs.SetInt("ask4_firstAnswer", 0);
+		PlayerPrefs.SetInt("ask4Rate_never", 0);
+		w.Relaunch();
+		Play(w, 0, "tutoDone_0");
+		Solve(w, 1);
+		w.Do("wait 3");
+		w.Do("tap ClickRateA_No");
+		w.Do("wait 1");
+		w.Do("tap RateC/ClickRate_Never");
+		w.Do("wait 1");
+		Assert.Equal(1, PlayerPrefs.GetInt("ask4Rate_never"));
+		Assert.True(World.Shown("GoodJob"));
 	}
 
 	[Fact]
@@ -353,8 +375,11 @@ public class JobTests
 
 		w.Relaunch();
 		w.Load(2, () => { Game3D g = World.Find<Game3D>(); g.levelsList = null; g.generateRandom = true; g.size = GameSize.Size03x03; });
+		w.Do("tap ClickPlay");
+		w.Do("wait 1");
+		Assert.Equal("Level 1", Text("Level"));
 		var b3 = Board(w);
-		Assert.Contains(Enumerable.Range(0, 1 << 18), a =>
+		int turns = Enumerable.Range(0, 1 << 18).First(a =>
 		{
 			int[] s = b3.Select((t, i) => { int m = t.sides; for (int k = a >> 2 * i & 3; k > 0; k--) m = Turn(m); return m; }).ToArray();
 			HashSet<int> seen = new HashSet<int> { b3.FindIndex(t => t.mark == 'S') };
@@ -367,6 +392,13 @@ public class JobTests
 			}
 			return b3.Select((t, i) => t.mark != 'T' && t.mark != 't' || seen.Contains(i)).All(x => x);
 		});
+		for (int i = 0; i < 9; i++)
+			for (int k = turns >> 2 * i & 3; k > 0; k--) { w.Do($"tap slot-{i:D2}"); w.Do("wait 0.4"); }
+		w.Do("wait 3");
+		Assert.True(World.Shown("GoodJob"));
+		w.Do("tap BtnNext");
+		w.Do("wait 1");
+		Assert.Equal("Level 2", Text("Level"));
 		w.Relaunch();
 		w.Load(3, () => { Game2D g = World.Find<Game2D>(); g.levelsList = null; g.generateRandom = true; });
 		Assert.Single(Board(w), t => t.mark == 'S');
@@ -394,12 +426,15 @@ public class JobTests
 		w.Do("release Tirette");
 		w.Do("wait 2");
 		Assert.Contains("curtain down", w.Do("screen"));
+		Assert.Contains("OpenURL: https://", w.Do("tap TryIt"));
 		w.Do("press ClickPlay");
 		w.Do("wait 0.1");
 		Assert.True(Shell.Find("PlayFX").GetComponent<ParticleSystem>().isPlaying);
 		Assert.InRange(Shell.Find("ClickPlay").transform.localEulerAngles.z, 1f, 8f);
-		for (int i = 0; i < 20 && World.Find<BirdSpawner>().parent.childCount == 0; i++) w.Do("wait 0.5");
-		Transform bird = World.Find<BirdSpawner>().parent.GetChild(0);
+		Transform birds = World.Find<BirdSpawner>().parent;
+		List<Transform> flying = Enumerable.Range(0, birds.childCount).Select(birds.GetChild).ToList();
+		for (int i = 0; i < 60 && Enumerable.Range(0, birds.childCount).All(k => flying.Contains(birds.GetChild(k))); i++) w.Do("wait 0.1");
+		Transform bird = birds.GetChild(birds.childCount - 1);
 		Vector3 at = bird.position;
 		w.Do("wait 0.2");
 		Assert.NotEqual(at, bird.position);
@@ -422,10 +457,16 @@ public class JobTests
 		w.Do("slide SliderClassic 0.25");
 		w.Do("release SliderClassic");
 		Assert.Contains("board turned 270°", w.Do("screen"));
+
+		w.Relaunch();
+		Play(w, 21, "tutoDone_3");
+		Assert.Equal(4 * (int)Game.gameSize.x, Host.Objects.Count(g => g.name == "Bush" && g.activeInHierarchy));
 		Assert.False(World.Shown("Squirrel"));
 		foreach (Transform bush in Host.Objects.Where(g => g.name == "Bush" && g.activeInHierarchy).Select(g => g.transform).TakeWhile(_ => !World.Shown("Squirrel")))
 			w.Do($"tap {bush.parent.parent.name}/{bush.parent.name}/Bush");
 		Assert.True(World.Shown("Squirrel"));
+		w.Do("wait 3");
+		Assert.False(World.Shown("Squirrel"));
 	}
 
 	[Fact]
