@@ -86,6 +86,9 @@ public class BtnSlot3D : BtnSlot
 
 	private int animateRiverForUp = -1;
 
+	// Where the river animation started after CanPlayAnimRiver goes: 0.5 for a half-fed particular tile.
+	private float toAnimRiver = 1f;
+
 	public Dir connectFrom;
 
 	private Color currentRiverColor = Color.black;
@@ -272,6 +275,11 @@ public class BtnSlot3D : BtnSlot
 			StopCoroutine (animRiver);
 			animRiver = null;
 		}
+		if (animColor != null) {
+			StopCoroutine (animColor);
+			animColor = null;
+		}
+		targetRiverColoAnim = Color.black;
 
 		lastColorChecked = SlotTargetColor.None;
 		nbColorChecked = 0;
@@ -359,14 +367,13 @@ public class BtnSlot3D : BtnSlot
 				deco.SetActive (false);
 			}
 
-			// Random.Range with ints excludes the upper bound, so nbDecos is 0, 1 or 2. When it is
-			// non-zero, max_NbDecos distinct decos are still turned on. The loop needs
-			// g_decos.Length >= max_NbDecos, or it never ends.
+			// Random.Range with ints excludes the upper bound, so nbDecos is 0, 1 or 2, and that
+			// many distinct decos are turned on.
 			int nbDecos = Random.Range (0, max_NbDecos);
 			Utils.shuffle (g_decos);
 			List<int> allreadyRand = new List<int> ();
 			if (nbDecos > 0) {
-				for (int i = 0; i < max_NbDecos; i++) {
+				for (int i = 0; i < nbDecos; i++) {
 					int rd = Random.Range (0, g_decos.Length);
 					while (allreadyRand.Contains (rd)) {
 						rd = Random.Range (0, g_decos.Length);
@@ -1474,11 +1481,12 @@ public class BtnSlot3D : BtnSlot
 				toAnimState = 0.5f;
 			}
 
-			// During a turn, curAngleY still holds the old angle, so the +90 predicts where the
-			// path will end up.
-			float tAngle = (isAnimate ? curAngleY + 90f : curAngleY);
+			// During a turn, curAngleY still holds the old angle, so the +90 (-90 for a reverse
+			// turn, which leaves waitTurns at 0) predicts where the path will end up.
+			float tAngle = (isAnimate ? curAngleY + (waitTurns > 0 ? 90f : -90f) : curAngleY);
 			SwitchAngleRiver (curAnimState, tAngle);
 		}
+		toAnimRiver = toAnimState;
 
 		if (!isParticular && ((goUp && animateRiverForUp == 1) || (!goUp && animateRiverForUp == 0))) {
 			res = false;
@@ -1657,8 +1665,8 @@ public class BtnSlot3D : BtnSlot
 	IEnumerator AnimRiver(bool goUp = false)
 	{
 		float from = river.material.GetFloat ("_DissolveAmount");
-		float to = (goUp ? 1 : 0);
-		float t_pathAngleY = (isAnimate ? curAngleY + 90f : curAngleY);
+		float to = (goUp ? toAnimRiver : 0);
+		float t_pathAngleY = (isAnimate ? curAngleY + (waitTurns > 0 ? 90f : -90f) : curAngleY);
 
 		animateRiverForUp = (goUp ? 1 : 0);
 

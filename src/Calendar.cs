@@ -36,8 +36,8 @@ public class Calendar : MonoBehaviour
 		{
 			date = today;
             // Year and Month are static, so every Calendar instance shares them.
-            Calendar.Year = int.Parse(string.Format("{0:yyyy}", date));
-            Calendar.Month = int.Parse(string.Format("{0:MM}", date));
+            Calendar.Year = date.Year;
+            Calendar.Month = date.Month;
 
 			first = false;
 		}

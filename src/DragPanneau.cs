@@ -70,6 +70,11 @@ public class DragPanneau : MonoBehaviour,  IPointerDownHandler, IPointerUpHandle
 		{
 			panneau.SetParent(initParent);
 			initParent.localRotation = panneau.localRotation = initRot;
+			// A single-rope sign swings this object too, and ReleaseRope lands it on initRot.
+			if (cordes.Length == 1)
+			{
+				transform.localRotation = initRot;
+			}
 			panneau.localPosition = initPos;
 			panneau.offsetMin = initOffsetMin;
 			panneau.offsetMax = initOffsetMax;

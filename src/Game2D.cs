@@ -205,12 +205,6 @@ public class Game2D : Game
         if (solution) btn_next.SetActive(true);
         else btn_next.SetActive(false);
 
-        for (int i = 0; i < lines.Length; i++)
-        {
-            if (i < gameSize.y) lines[i].SetActive(true);
-            else lines[i].SetActive(false);
-        }
-
         // Target range is 24–34% of the cells. Example: 5×5 gives 6 to 9.
         minTargets = Mathf.RoundToInt(gameSize.x * gameSize.y * 0.24f);
         maxTargets = Mathf.RoundToInt(gameSize.x * gameSize.y * 0.34f);
@@ -273,7 +267,7 @@ public class Game2D : Game
                         }
 
                         // currentLevel is 1-based, so a value of sizeData.Length is still valid.
-                        if (readText == null || (readText != null && currentLevel > sizeData.Length))
+                        if (string.IsNullOrEmpty(readText) || (readText != null && currentLevel > sizeData.Length))
                         {
                             Debug.LogError("Level " + currentLevel + " doesn't exist");
                         }
@@ -348,7 +342,7 @@ public class Game2D : Game
                             sizeData = readText.Split("\n".ToCharArray());
                         }
 
-                        if (readText == null || (readText != null && currentLevel > sizeData.Length))
+                        if (string.IsNullOrEmpty(readText) || (readText != null && currentLevel > sizeData.Length))
                         {
                             Debug.LogError("Level " + currentLevel + " doesn't exist");
                         }
@@ -375,6 +369,13 @@ public class Game2D : Game
                     #endregion
                     break;
             }
+        }
+
+        // Rows are shown once the size is final: a listed level sets it in LoadLevelDatas above.
+        for (int i = 0; i < lines.Length; i++)
+        {
+            if (i < gameSize.y) lines[i].SetActive(true);
+            else lines[i].SetActive(false);
         }
     }
 

@@ -680,8 +680,7 @@ public class Game3D : Game
         // repeat calls.
         if (NbConnected == NbTargets)
             CheckGoodJob();
-        else
-            txt_targetDaily.text = txt_targets.text;
+        txt_targetDaily.text = txt_targets.text;
 
         if (firstStepTuto)
         {
@@ -959,7 +958,6 @@ public class Game3D : Game
                 Prefs.Instance.pref_allLvlsDone.val++;
                 endGame.SetActive(true);
                 txt_endGame.text = TextManager.translate["res_endgames"].Replace("%1s", TextManager.translate["app_name"]);
-                CommonAnalytics.TrackEndScreen();
             }
             else goodJob.SetActive(true);
             CommonAnalytics.TrackGoodJob(levelInfo);

@@ -35,6 +35,13 @@ public class GameServices : MonoBehaviour
 
         Check_GPGS_State();
 	}
+
+	void OnDestroy()
+	{
+		CollectionEventManager.eventGameServices_onSignInSucceeded -= Check_GPGS_State;
+		CollectionEventManager.eventGameServices_onSignInCanceled -= Check_GPGS_State;
+		CollectionEventManager.eventGameServices_onSignInFailed -= Check_GPGS_State;
+	}
 	
     public void ClickConnect()
     {

@@ -136,6 +136,8 @@ public class Tirette : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     void Reset()
     {
         bandeau.localPosition = lastBandeauPos = startBandeauPos;
+        goDown = alreadyDown = false;
+        homeUI.offsetMax = new Vector2(homeUI.offsetMax.x, 0);
         corde.localRotation = initCordeRot;
         boutTirette.localPosition = boutInitPos;
         corde.sizeDelta = new Vector2(corde.sizeDelta.x, initCordeSize);
@@ -163,8 +165,7 @@ public class Tirette : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             {
                 tr_tirette.Stop();
             }
-            // This is an all-zero quaternion, not the identity rotation.
-            tr_tirette.transform.localRotation = new Quaternion(0, 0, 0, 0);
+            tr_tirette.transform.localRotation = Quaternion.identity;
         }
     }
 
@@ -206,9 +207,10 @@ public class Tirette : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                 {
                     if (!alreadyDown)
                     {
-                        // With a second finger, a closed banner locks open if the finger is at or
-                        // below the start point, and an open banner closes.
-                        goDown = alreadyDown = (startPos.y - curPos.y) >= 0;
+                        // With a second finger, a closed banner goes down if the finger is at or
+                        // below the start point (PlayAnim locks it open past minDistance), and an
+                        // open banner closes.
+                        goDown = (startPos.y - curPos.y) >= 0;
                     }
                     else
                     {
@@ -283,6 +285,10 @@ public class Tirette : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
                     if (curDist > homeUiPos)
                     {
                         homeUI.offsetMax = new Vector2(homeUI.offsetMax.x, homeUiPos - curDist);
+                    }
+                    else
+                    {
+                        homeUI.offsetMax = new Vector2(homeUI.offsetMax.x, 0);
                     }
                 }
             }
@@ -431,6 +437,10 @@ public class Tirette : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             if (curDist > homeUiPos)
             {
                 homeUI.offsetMax = new Vector2(homeUI.offsetMax.x, homeUiPos - curDist);
+            }
+            else
+            {
+                homeUI.offsetMax = new Vector2(homeUI.offsetMax.x, 0);
             }
             yield return 0;
         }

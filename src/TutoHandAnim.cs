@@ -27,8 +27,8 @@ public class TutoHandAnim : MonoBehaviour
 
     void Init()
     {
-        // The resting pose is captured again on every enable, so the hand must be at its start
-        // position when enabled.
+        // The resting pose is captured again on every enable; OnDisable puts the hand back on it,
+        // so a hand disabled mid-move does not start from there.
         initPose = transform.localPosition;
 
         img.color = new Color(img.color.r, img.color.g, img.color.b, 0);
@@ -56,6 +56,7 @@ public class TutoHandAnim : MonoBehaviour
 
     private void OnDisable()
     {
+        transform.localPosition = initPose;
         if (animFade != null)
         {
             StopCoroutine(animFade);

@@ -164,7 +164,14 @@ public abstract class Tween : MonoBehaviour
     {
         if (effect == Effect.Loop)
         {
-            Play();
+            if (_isReverse)
+            {
+                PlayReverse();
+            }
+            else
+            {
+                Play();
+            }
         }
         else if (effect == Effect.Pong)
         {
@@ -202,6 +209,7 @@ public abstract class Tween : MonoBehaviour
 
         startTime = Time.time;
         lerp = 0;
+        mStarted = false;
         _isForward = true;
     }
 
@@ -217,6 +225,7 @@ public abstract class Tween : MonoBehaviour
 
         startTime = Time.time;
         lerp = 0;
+        mStarted = false;
         _isReverse = true;
     }
 }

@@ -142,7 +142,14 @@ public class UITweenAlpha : MonoBehaviour
     {
         if (effect == Effect.Loop)
         {
-            Play();
+            if (_isReverse)
+            {
+                PlayReverse();
+            }
+            else
+            {
+                Play();
+            }
         }
         else if (effect == Effect.Pong)
         {
@@ -179,6 +186,7 @@ public class UITweenAlpha : MonoBehaviour
 
         startTime = Time.time;
         lerp = 0;
+        mStarted = false;
         _isForward = true;
     }
 
@@ -195,6 +203,7 @@ public class UITweenAlpha : MonoBehaviour
 
         startTime = Time.time;
         lerp = 0;
+        mStarted = false;
         _isReverse = true;
     }
 }

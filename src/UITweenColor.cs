@@ -145,7 +145,14 @@ public class UITweenColor : MonoBehaviour
     {
         if (effect == Effect.Loop)
         {
-            Play();
+            if (_isReverse)
+            {
+                PlayReverse();
+            }
+            else
+            {
+                Play();
+            }
         }
         else if (effect == Effect.Pong)
         {
@@ -182,6 +189,7 @@ public class UITweenColor : MonoBehaviour
 
         startTime = Time.time;
         lerp = 0;
+        mStarted = false;
         _isForward = true;
     }
 
@@ -197,6 +205,7 @@ public class UITweenColor : MonoBehaviour
 
         startTime = Time.time;
         lerp = 0;
+        mStarted = false;
         _isReverse = true;
     }
 }

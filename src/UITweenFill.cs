@@ -143,7 +143,14 @@ public class UITweenFill : MonoBehaviour
     {
         if (effect == Effect.Loop)
         {
-            Play();
+            if (_isReverse)
+            {
+                PlayReverse();
+            }
+            else
+            {
+                Play();
+            }
         }
         else if (effect == Effect.Pong)
         {
@@ -182,6 +189,7 @@ public class UITweenFill : MonoBehaviour
 
         startTime = Time.time;
         lerp = 0;
+        mStarted = false;
         _isForward = true;
     }
 
@@ -200,6 +208,7 @@ public class UITweenFill : MonoBehaviour
 
         startTime = Time.time;
         lerp = 0;
+        mStarted = false;
         _isReverse = true;
     }
 }

@@ -62,6 +62,16 @@ public class BoardRulesTests
 		Assert.Equal(lit, g.NbConnected);
 	}
 
+	[Fact]
+	public void ParticularTargetFedOnOneOpenSideFillsHalf()
+	{
+		// The violet target on a curve (4) gets blue from the top; its open left side stays uncoloured.
+		using World w = new World();
+		Game3D g = (Game3D)Play(w, 2, "Size03x03:colorsMix:0:4010_1112_4010_4030_2214_4020_4030_4030_4030");
+		Host.Run(1f);
+		Assert.Equal(0.5f, g.btns[4].river.material.GetFloat("_DissolveAmount"));
+	}
+
 	[Theory]
 	[InlineData(2, "classicLoop:0:110/-1,02,03,01_401/-1,00,04,02_422/-1,01,05,00_403/00,-1,06,04_403/01,03,07,05_403/02,04,08,-1_403/03,-1,-1,07_403/04,06,-1,08_403/05,07,-1,-1")]
 	[InlineData(3, "classicLoop:0:110/-1,02,03,01_401/-1,00,04,02_422/-1,01,05,00_403/00,-1,06,04_403/01,03,07,05_403/02,04,08,-1_403/03,-1,-1,07_403/04,06,-1,08_403/05,07,-1,-1")]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -228,9 +229,11 @@ public class JobTests
 		DateTime today = Calendar.today, month = today.AddMonths(-1), day = new DateTime(month.Year, month.Month, 20);
 		PlayerPrefs.SetString("installDate", new DateTime(month.Year, month.Month, 15).ToString("o"));
 		w.Load(2, null, 2f);
-		w.Do("tap OpenCalendar");
-		w.Do("wait 1");
-		string days = w.Do("screen");
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+		string days;
+		try { w.Do("tap OpenCalendar"); w.Do("wait 1"); days = w.Do("screen"); }
+		finally { CultureInfo.CurrentCulture = culture; }
 		Assert.Contains($"{today.Day:D2}*", days);
 		if (today.Day > 1) Assert.Contains("01+", days);
 		if (today.Day < DateTime.DaysInMonth(today.Year, today.Month)) Assert.Contains($"{today.Day + 1:D2}-", days);
@@ -427,6 +430,18 @@ public class JobTests
 		w.Do("wait 2");
 		Assert.Contains("curtain down", w.Do("screen"));
 		Assert.Contains("OpenURL: https://", w.Do("tap TryIt"));
+		w.Do("tap GoSettings");
+		w.Do("wait 1");
+		w.Do("tap Settings/GoHome");
+		w.Do("wait 1");
+		Assert.Equal(0f, Shell.Find("HomeUI").GetComponent<RectTransform>().offsetMax.y);
+		w.Do("drag 540 1700");
+		w.Do("press Tirette");
+		Assert.Equal(Quaternion.identity, Shell.Find("Tirette").transform.localRotation);
+		w.Do("drag 540 1300");
+		w.Do("release Tirette");
+		w.Do("wait 2");
+		Assert.Contains("curtain down", w.Do("screen"));
 		w.Do("press ClickPlay");
 		w.Do("wait 0.1");
 		Assert.True(Shell.Find("PlayFX").GetComponent<ParticleSystem>().isPlaying);
@@ -452,6 +467,11 @@ public class JobTests
 		float y = hand.localPosition.y;
 		w.Do("wait 0.3");
 		Assert.NotEqual(y, hand.localPosition.y);
+		hand.gameObject.SetActive(false);
+		hand.gameObject.SetActive(true);
+		float top = 0f;
+		for (int i = 0; i < 25; i++) { w.Do("wait 0.1"); top = Math.Max(top, hand.localPosition.y); }
+		Assert.InRange(top, 0.25f, 0.31f);
 		w.Do("press SliderClassic");
 		w.Do("wait 1");
 		w.Do("slide SliderClassic 0.25");

@@ -152,7 +152,8 @@ public class RulesTests
 	[InlineData(0, "1.0")]
 	[InlineData(1, "0.0")]
 	[InlineData(2, "1.0")]
-	public void TweensWaitTheirDelayThenRunOnceLoopOrPong(int effect, string afterOne)
+	[InlineData(1, "1.0", true)]
+	public void TweensWaitTheirDelayThenRunOnceLoopOrPong(int effect, string afterOne, bool reverse = false)
 	{
 		using World w = new World();
 		w.Load(3);
@@ -167,15 +168,17 @@ public class RulesTests
 			(t.from, t.to, t.delay, t.time) = ((dynamic)ends[2 * i], (dynamic)ends[2 * i + 1], 0.5f, 0.5f);
 			t.effect = (dynamic)Enum.ToObject(t.effect.GetType(), effect);
 			t.OnFinish = (Action)(() => finished++);
-			t.Play();
+			if (reverse) t.PlayReverse();
+			else t.Play();
 		}
+		string start = string.Join(" ", Enumerable.Repeat(reverse ? "1.0" : "0.0", 5));
 		string At() => string.Join(" ", new[] { go.GetComponent<CanvasGroup>().alpha, go.GetComponent<Image>().color.r, go.GetComponent<Image>().fillAmount, go.transform.localEulerAngles.z / 90f, go.transform.localScale.x }.Select(v => v.ToString("0.0")));
 		Host.Run(0.4f);
-		Assert.Equal("0.0 0.0 0.0 0.0 0.0", At());
+		Assert.Equal(start, At());
 		Host.Run(0.8f);
 		Assert.Equal((string.Join(" ", Enumerable.Repeat(afterOne, 5)), 5, effect != 0), (At(), finished, tweens.Any(t => (bool)t.isPlaying)));
 		if (effect == 0) foreach (dynamic t in tweens) t.PlayReverse();
 		Host.Run(1.1f);
-		Assert.Equal(("0.0 0.0 0.0 0.0 0.0", 10, effect != 0), (At(), finished, tweens.Any(t => (bool)t.isPlaying)));
+		Assert.Equal((start, 10, effect != 0), (At(), finished, tweens.Any(t => (bool)t.isPlaying)));
 	}
 }
