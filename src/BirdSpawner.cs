@@ -42,10 +42,10 @@ public class BirdSpawner : MonoBehaviour {
 		GameObject bird = (GameObject)Instantiate(prefab_bird,Vector3.zero,Quaternion.identity);
 
 		// Direction is chosen with a 50/50 chance: -1 flies right to left, 1 flies left to right.
-		int i = Random.Range(0,100) < 50 ? -1 : 1;
+		int dir = Random.Range(0,100) < 50 ? -1 : 1;
 
 		// Birds start 10 pixels off-screen on the side they fly away from.
-		int x = i == -1 ? Screen.width + 10 : -10;
+		int x = dir == -1 ? Screen.width + 10 : -10;
 
 		float y = Random.Range(1f/3f*Screen.height,2f/3f*Screen.height);
 
@@ -57,9 +57,9 @@ public class BirdSpawner : MonoBehaviour {
 
 		float s = Random.Range(minScale,maxScale);
 		// A negative x scale mirrors the sprite so it faces its flight direction.
-		bird.transform.localScale = new Vector3(s * i,s,s);
+		bird.transform.localScale = new Vector3(s * dir,s,s);
         bird.transform.localRotation = Quaternion.identity;
-		x = i == -1 ? -10 : Screen.width + 10;
+		x = dir == -1 ? -10 : Screen.width + 10;
 		y = Random.Range(1f/3f*Screen.height,2f/3f*Screen.height);
 
 		screenPos = new Vector3(x,y,5);

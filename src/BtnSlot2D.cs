@@ -67,10 +67,10 @@ public class BtnSlot2D : BtnSlot
     /// </summary>
     public override void SetBordures()
     {
-        int i = 0;
+        int nbBordures = 0;
         if(pathesParams.top.nextSlotID == -1)
         {
-            i++;
+            nbBordures++;
             foreach(Transform t in bordures)
             {
                 if(!t.gameObject.activeSelf)
@@ -84,7 +84,7 @@ public class BtnSlot2D : BtnSlot
 
         if(pathesParams.left.nextSlotID == -1)
         {
-            i++;
+            nbBordures++;
             foreach(Transform t in bordures)
             {
                 if(!t.gameObject.activeSelf)
@@ -98,7 +98,7 @@ public class BtnSlot2D : BtnSlot
 
         if(pathesParams.bottom.nextSlotID == -1)
         {
-            i++;
+            nbBordures++;
             foreach(Transform t in bordures)
             {
                 if(!t.gameObject.activeSelf)
@@ -112,7 +112,7 @@ public class BtnSlot2D : BtnSlot
 
         if(pathesParams.right.nextSlotID == -1)
         {
-            i++;
+            nbBordures++;
             foreach(Transform t in bordures)
             {
                 if(!t.gameObject.activeSelf)
@@ -124,15 +124,15 @@ public class BtnSlot2D : BtnSlot
             }
         }
 
-        // i is the number of open board edges on this tile. With one edge, piece 1 is turned off.
-        // With none, pieces 0 and 1 are both turned off, so pieces left on from an earlier call
-        // are hidden.
-        if(i == 1)
+        // nbBordures is the number of open board edges on this tile. With one edge, piece 1 is
+        // turned off. With none, pieces 0 and 1 are both turned off, so pieces left on from an
+        // earlier call are hidden.
+        if(nbBordures == 1)
         {
             if(bordures[1].gameObject.activeSelf)
                 bordures[1].gameObject.SetActive(false);
         }
-        else if(i == 0)
+        else if(nbBordures == 0)
         {
             if(bordures[0].gameObject.activeSelf || bordures[1].gameObject.activeSelf)
             {

@@ -364,10 +364,10 @@ public class Calendar : MonoBehaviour
             break;
 
         case DayFormat.YearMonthDay:
-            string v = info.GetMonthName( _date.Month );
+            string monthName = info.GetMonthName( _date.Month );
             // This swaps the month name inside the year-month text for the month-day text. If the
             // month name doesn't appear there, the year-month text is returned as it is.
-            returned = _date.ToString( info.YearMonthPattern, info ).Replace( v, _date.ToString( info.MonthDayPattern, info ) );
+            returned = _date.ToString( info.YearMonthPattern, info ).Replace( monthName, _date.ToString( info.MonthDayPattern, info ) );
             break;
         
         case DayFormat.Month:

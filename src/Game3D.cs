@@ -143,9 +143,9 @@ public class Game3D : Game
         // With " %1s" removed, the level word and the number go into two separate texts.
         txt_levelPause[0].text = TextManager.translate["res_level"].Replace(" %1s", string.Empty);
         txt_levelPause[1].text = currentLevel.ToString();
-        string a = Calendar.GetStringDate(curDayLaunched, DayFormat.YearMonthDay).ToUpper();
-        txt_levelPause[2].text = a;
-        txt_levelDaily.text = a;
+        string dateText = Calendar.GetStringDate(curDayLaunched, DayFormat.YearMonthDay).ToUpper();
+        txt_levelPause[2].text = dateText;
+        txt_levelDaily.text = dateText;
 
         if (isDaily)
         {
@@ -468,7 +468,7 @@ public class Game3D : Game
         // starting bush, counting from 0 up to 3 x width - 1.
         int _ranDist = UnityEngine.Random.Range(0, ((int)gameSize.x * 3));
         Dir squirrelPosInit = buissons[from].pos;
-        BuissonCollider t = null;
+        BuissonCollider target = null;
         int nb = 0;
         for (int i = 0; i < buissons.Count; i++)
         {
@@ -476,13 +476,13 @@ public class Game3D : Game
             {
                 if (nb == _ranDist)
                 {
-                    t = buissons[i];
+                    target = buissons[i];
                     break;
                 }
                 else nb++;
             }
         }
-        StartCoroutine(SquirrelMove(t));
+        StartCoroutine(SquirrelMove(target));
     }
     private IEnumerator SquirrelMove(BuissonCollider target)
     {
@@ -710,12 +710,12 @@ public class Game3D : Game
         string curSoluceDatas = allSoluces[currentLevel - 1];
         string[] _sDatas = curSoluceDatas.Split(":"[0]);
         string sData = _sDatas[3];
-        string[] curLevelData = sData.Split("_"[0]);
+        string[] curSoluceDoneData = sData.Split("_"[0]);
         List<int> nbRotates = new List<int>();
         listTutoMoves.Clear();
-        for (int i = 0; i < curLevelData.Length; i++)
+        for (int i = 0; i < curSoluceDoneData.Length; i++)
         {
-            int initRotate = int.Parse(curLevelData[i].Substring(2, 1));
+            int initRotate = int.Parse(curSoluceDoneData[i].Substring(2, 1));
             // nbTotal is how many clockwise quarter turns separate the solution rotation from the
             // stored level rotation; it can come out negative when the level value is lower.
             int nbTotal = nbRotatesDone[i] - initRotate; // the last rotations

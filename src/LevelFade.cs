@@ -55,7 +55,7 @@ public class LevelFade : MonoBehaviour {
 		if (img == null)
 			img = GetComponent<Image>();
 		Color col = img.color;
-		float fromTMP = col.a;
+		float startAlpha = col.a;
 
 
 		float t = fadeIn ? to : from;
@@ -65,7 +65,7 @@ public class LevelFade : MonoBehaviour {
 			// A time of 0 divides by zero, so lerp jumps to 1 and the fade ends in one frame.
 			lerp += 1f / time * Time.deltaTime;
 
-			img.color = new Color(img.color.r, img.color.g, img.color.b, fromTMP + (t - fromTMP) * curve.Evaluate(lerp));
+			img.color = new Color(img.color.r, img.color.g, img.color.b, startAlpha + (t - startAlpha) * curve.Evaluate(lerp));
 
 			yield return 0;
 		}

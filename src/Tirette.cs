@@ -407,7 +407,7 @@ public class Tirette : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         from = bandeau.localPosition;
         // This is measured before the move, so the banner only counts as locked open if the drag
         // itself went past minDistance.
-        bool wasMovingDown = (startBandeauPos.y - bandeau.localPosition.y >= minDistance);
+        bool pastMinDistance = (startBandeauPos.y - bandeau.localPosition.y >= minDistance);
 
         if (goDown)
         {           
@@ -445,7 +445,7 @@ public class Tirette : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             yield return 0;
         }
 
-        if (goDown && wasMovingDown)
+        if (goDown && pastMinDistance)
         {
             alreadyDown = true;
             if (!btn_tryIt.interactable)
