@@ -44,7 +44,7 @@ public class UITweenAlpha : MonoBehaviour
     protected bool _isForward = false;
     protected bool _isReverse = false;
     protected float startTime;
-    protected CanvasGroup rt;
+    protected CanvasGroup canvasGroup;
     protected bool init;
     protected Graphic graphic;
 
@@ -69,16 +69,16 @@ public class UITweenAlpha : MonoBehaviour
         }
         init = true;
 
-        rt = GetComponent<CanvasGroup>();
+        canvasGroup = GetComponent<CanvasGroup>();
 
         if (fromCurrent)
         {
             // Captured once, so later changes to the group's alpha do not move this endpoint.
-            from = rt.alpha;
+            from = canvasGroup.alpha;
         }
         if (toCurrent)
         {
-            to = rt.alpha;
+            to = canvasGroup.alpha;
         }
     }
 
@@ -114,7 +114,7 @@ public class UITweenAlpha : MonoBehaviour
 
             lerp += (1.0f / time) * Time.deltaTime;
             lerp = Mathf.Clamp01(lerp);
-            rt.alpha = (mfrom + (mto - mfrom) * curve.Evaluate(lerp));
+            canvasGroup.alpha = (mfrom + (mto - mfrom) * curve.Evaluate(lerp));
 
             if (lerp >= 1)
             {
@@ -182,7 +182,7 @@ public class UITweenAlpha : MonoBehaviour
         mto = to;
 
         // Alpha jumps to the start value at once, even while the delay is running.
-        rt.alpha = mfrom;
+        canvasGroup.alpha = mfrom;
 
         startTime = Time.time;
         lerp = 0;
@@ -199,7 +199,7 @@ public class UITweenAlpha : MonoBehaviour
         mfrom = to;
         mto = from;
 
-        rt.alpha = mfrom;
+        canvasGroup.alpha = mfrom;
 
         startTime = Time.time;
         lerp = 0;

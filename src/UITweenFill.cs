@@ -45,7 +45,7 @@ public class UITweenFill : MonoBehaviour
     protected bool _isForward = false;
     protected bool _isReverse = false;
     protected float startTime;
-    protected Image rt;
+    protected Image image;
     protected bool init;
 
     public bool isPlaying
@@ -69,16 +69,16 @@ public class UITweenFill : MonoBehaviour
         }
         init = true;
 
-        rt = GetComponent<Image>();
+        image = GetComponent<Image>();
 
         if (fromCurrent)
         {
             // Captured once on the first Awake or Play.
-            from = rt.fillAmount;
+            from = image.fillAmount;
         }
         if (toCurrent)
         {
-            to = rt.fillAmount;
+            to = image.fillAmount;
         }
     }
 
@@ -114,7 +114,7 @@ public class UITweenFill : MonoBehaviour
             lerp = Mathf.Clamp01(lerp);
             // Unity clamps fillAmount to 0..1, so curves that overshoot have no visible effect
             // past the ends.
-            rt.fillAmount = (mfrom + (mto - mfrom) * curve.Evaluate(lerp));
+            image.fillAmount = (mfrom + (mto - mfrom) * curve.Evaluate(lerp));
 
             if (lerp >= 1)
             {
@@ -184,8 +184,8 @@ public class UITweenFill : MonoBehaviour
 
         // The fill method is applied on every Play, so the inspector value overrides the one set
         // on the Image.
-        rt.fillMethod = FillMethod;
-        rt.fillAmount = mfrom;
+        image.fillMethod = FillMethod;
+        image.fillAmount = mfrom;
 
         startTime = Time.time;
         lerp = 0;
@@ -203,8 +203,8 @@ public class UITweenFill : MonoBehaviour
 
         // Reverse starts from 'to' and ends at 'from'. With the defaults, it empties from 1 down
         // to 0.
-        rt.fillMethod = FillMethod;
-        rt.fillAmount = mfrom;
+        image.fillMethod = FillMethod;
+        image.fillAmount = mfrom;
 
         startTime = Time.time;
         lerp = 0;
