@@ -406,8 +406,8 @@ public class Game2D : Game
             }
 
             // With several start tokens, the last one wins.
-            if (spType == 1) btnStart = btns[i];
-            else if (spType == 2) NbTargets++;
+            if (spType == (int)SlotSpType.Start) btnStart = btns[i];
+            else if (spType == (int)SlotSpType.End) NbTargets++;
                 
 			btns[i].type = (SlotType)type;
 			btns[i].SpType = (SlotSpType)spType;
@@ -454,12 +454,12 @@ public class Game2D : Game
             btns[i].mainColor = (SlotTargetColor)colorID;
 
             // Sources take their colour from mainColor, so mainColor must be set first.
-            if (spType == 1)
+            if (spType == (int)SlotSpType.Start)
             {
                 btns[i].sourceColor = btns[i].ConvertEnumToColor(btns[i].mainColor);
                 btnSources.Add(btns[i]);
             }
-            else if (spType == 2)
+            else if (spType == (int)SlotSpType.End)
                 NbTargets++;
 
             if (useLoop)

@@ -531,8 +531,8 @@ public class Game3D : Game
                 btns[i].SetBordures();
             }
 
-            if (_special == 1) btnStart = btns[i];
-            else if (_special == 2) NbTargets++;
+            if (_special == (int)SlotSpType.Start) btnStart = btns[i];
+            else if (_special == (int)SlotSpType.End) NbTargets++;
 
             btns[i].type = (SlotType)_type;
             btns[i].SpType = (SlotSpType)_special;
@@ -562,12 +562,12 @@ public class Game3D : Game
             // of 4.
             int _color = int.Parse(datasLevel[i].Substring(3, 1));
             btns[i].mainColor = (SlotTargetColor)_color;
-            if (_special == 1)
+            if (_special == (int)SlotSpType.Start)
             {
                 btns[i].sourceColor = btns[i].ConvertEnumToColor(btns[i].mainColor);
                 btnSources.Add(btns[i]);
             }
-            else if (_special == 2) NbTargets++; // Numbers of targets
+            else if (_special == (int)SlotSpType.End) NbTargets++; // Numbers of targets
 
             if (useLoop)
             {
