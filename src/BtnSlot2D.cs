@@ -355,10 +355,9 @@ public class BtnSlot2D : BtnSlot
         }
         else
         {
-            Vector3 a = path.rectTransform.eulerAngles;
             // The modulo keeps the start angle within one turn so repeated clicks do not keep
             // adding up the angle. For example, 450 becomes 90 and the tween goes to 0.
-            tr.from = new Vector3(0f, 0f, a.z % 360f);
+            tr.from = new Vector3(0f, 0f, path.rectTransform.eulerAngles.z % 360f);
             tr.to = tr.from - new Vector3(0f, 0f, 90f);
             tr.Play();
         }

@@ -241,7 +241,7 @@ public class BtnSlot3D : BtnSlot
 			// ceil(6/4)=2, which is even, and its column 5%4=1 is odd. The row and column parities
 			// differ, so it uses g_terrains[2+rdT].
 			int rdT = Random.Range (0, 2);
-			if ((Mathf.Ceil ((float)(slotID + 1) / Game.gameSize.x) % 2 == 0 && slotID % Game.gameSize.x % 2 == 0) || (Mathf.Ceil ((float)(slotID + 1) / Game.gameSize.x) % 2 != 0 && slotID % Game.gameSize.x % 2 != 0)) {
+			if ((Mathf.Ceil ((slotID + 1) / Game.gameSize.x) % 2 == 0 && slotID % Game.gameSize.x % 2 == 0) || (Mathf.Ceil ((slotID + 1) / Game.gameSize.x) % 2 != 0 && slotID % Game.gameSize.x % 2 != 0)) {
 				g_terrains [rdT].SetActive (true);
 			} else {
 				g_terrains [2 + rdT].SetActive (true);

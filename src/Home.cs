@@ -102,8 +102,7 @@ public class Home : MonoBehaviour {
 		Game.Instance.goodJob.SetActive(false);
 		Game.Instance.gameOver.SetActive(false);
 		
-        System.DateTime calendarToday = Calendar.today;
-		if (Prefs.Instance.pref_lastDayPlayed.val != calendarToday)
+		if (Prefs.Instance.pref_lastDayPlayed.val != Calendar.today)
 		{
 			icnNew_dailyChallenge.SetActive(true);
 		}

@@ -54,8 +54,7 @@ public class LevelFade : MonoBehaviour {
 		
 		if (img == null)
 			img = GetComponent<Image>();
-		Color col = img.color;
-		float startAlpha = col.a;
+		float startAlpha = img.color.a;
 
 
 		float t = fadeIn ? to : from;
