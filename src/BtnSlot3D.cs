@@ -86,7 +86,7 @@ public class BtnSlot3D : BtnSlot
 
 	private int animateRiverForUp = -1;
 
-	// Where the river animation started after CanPlayAnimRiver goes: 0.5 for a half-fed particular tile.
+	// The level AnimRiver fills to, set by CanPlayAnimRiver: 0.5 for a half-fed particular tile.
 	private float toAnimRiver = 1f;
 
 	public Dir connectFrom;
