@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>One test a job of the game, through the example's scenes, frames and touches.</summary>
+/// <summary>One test for each thing the game does, through the example's scenes, frames and touches.</summary>
 public class JobTests
 {
 	static string[] Tokens(string list, int level) => File.ReadAllLines(Path.Combine(Scenes.DataPath, list + ".txt"))[level - 1].Split(':')[3].Split('_');
