@@ -1481,9 +1481,9 @@ public class BtnSlot3D : BtnSlot
 				toAnimState = 0.5f;
 			}
 
-			// During a turn, curAngleY still holds the old angle, so the +90 (-90 for a reverse
-			// turn, which leaves waitTurns at 0) predicts where the path will end up.
-			float tAngle = (isAnimate ? curAngleY + (waitTurns > 0 ? 90f : -90f) : curAngleY);
+			// During a turn, curAngleY still holds the old angle, so the +90 (+270, a quarter back,
+			// for a reverse turn, which leaves waitTurns at 0) predicts where the path will end up.
+			float tAngle = (isAnimate ? curAngleY + (waitTurns > 0 ? 90f : 270f) : curAngleY);
 			SwitchAngleRiver (curAnimState, tAngle);
 		}
 		toAnimRiver = toAnimState;
@@ -1666,7 +1666,7 @@ public class BtnSlot3D : BtnSlot
 	{
 		float from = river.material.GetFloat ("_DissolveAmount");
 		float to = (goUp ? toAnimRiver : 0);
-		float t_pathAngleY = (isAnimate ? curAngleY + (waitTurns > 0 ? 90f : -90f) : curAngleY);
+		float t_pathAngleY = (isAnimate ? curAngleY + (waitTurns > 0 ? 90f : 270f) : curAngleY);
 
 		animateRiverForUp = (goUp ? 1 : 0);
 

@@ -70,6 +70,16 @@ public class BoardRulesTests
 		Game3D g = (Game3D)Play(w, 2, "Size03x03:colorsMix:0:4010_1112_4010_4030_2214_4020_4030_4030_4030");
 		Host.Run(1f);
 		Assert.Equal(0.5f, g.btns[4].river.material.GetFloat("_DissolveAmount"));
+		// A cross at 0° turned back mid-check: the water angle set during the turn is the one a check at rest gives.
+		Level("Size03x03:colorsMix:0:4010_1112_4010_4030_3204_4030_4030_4030_4030");
+		BtnSlot3D t = g.btns[4];
+		t.TurnReverse(1);
+		g.CheckAllLinks();
+		Host.Run(1f);
+		float turning = t.river.material.GetFloat("_Angle");
+		g.CheckAllLinks();
+		Host.Run(1f);
+		Assert.Equal(t.river.material.GetFloat("_Angle"), turning);
 	}
 
 	[Theory]
